@@ -1,0 +1,21 @@
+using UnityEngine; 
+
+namespace Com.SelteTro.Loaded8s
+{
+	/// <summary>
+	///  Fliping what you see for your cards in hand.
+	/// </summary>
+	public class FlipCardInHandButton : MonoBehaviour
+	{
+		void OnMouseDown ()
+		{
+			HandPile h = CardGameController.Instance.GuiController.table.playerHandPile;
+			// Only the top card of the hand is flipped; the table itself must be present or this
+			// throws.
+			if (h != null && h.GetTopCard() != null)
+			{
+				h.GetTopCard().FlipCard();
+			}
+		}
+	}
+}

@@ -1,0 +1,41 @@
+using UnityEngine;
+
+namespace Com.SelteTro.Loaded8s.Map {
+public class AirportMapController : MapController {
+
+	public PlaneAnimator plane;
+
+	protected override void Start ()
+	{
+		base.Start ();
+		title = "Flight";
+	}
+	public override void SetPoints ()
+	{
+		base.SetPoints ();
+		foreach (City c in city.Flights.Keys) {
+			MapPointButton p = GetDestinationPointButton (c);
+			CityModel d = GetCity (c);
+			p.SetDetails (d.Name, d.ShortName, city.Flights[c].Cost, d.UnlockedLevel, d.OnBuild);
+		}
+	}
+	public override void BoughtTicket (MapPointButton mapPoint)
+	{
+		base.BoughtTicket (mapPoint);
+
+		MixpanelAnalytics.Flight (TicketClass);
+		plane.Fly (GetDestinationPointButton (city.Id).transform.position, mapPoint.transform.position, () => {
+			map.SlideOut(null);
+			Toolbox.scene.GoToLocation(Location.City);
+		});
+	}
+
+	protected override void BuyTicket (MapPointButton mapPoint)
+	{
+		base.BuyTicket (mapPoint);
+		GameController.Instance.networkController.BuyTicket (mapPoint.id, ticketClass, 0, (resp) => {
+			TicketBuyReturned(resp, mapPoint);
+		});
+	}
+}
+}

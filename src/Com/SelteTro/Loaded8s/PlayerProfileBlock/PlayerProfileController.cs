@@ -1,0 +1,159 @@
+using UnityEngine;
+
+namespace Com.SelteTro.Loaded8s.PlayerProfileBlock {
+	public class Achievements : DataController
+	{
+		public UnityEngine.UI.Text textA;
+		public UnityEngine.UI.Text textB;
+		public UnityEngine.UI.Text textC;
+
+		public override void Populate(PlayerProfileController.player p, PlayerData pData)
+		{
+		}
+
+		public override void Open()
+		{
+			base.Open();
+			Populate(PlayerProfileController.Instance.playerProfile, Toolbox.game.playerData);
+			PlayerProfileController.Instance.achievements.SlideIn();
+			achievements.Appear();
+		}
+	}
+
+	/// <summary>
+	/// Base for profile sub-panels. Open slides both panels out and hides both before one is shown.
+	/// </summary>
+	public class DataController : MonoBehaviour
+	{
+		public DisappearingUIElement profileInfo;
+		public DisappearingUIElement achievements;
+
+		public virtual void Open()
+		{
+			PlayerProfileController.Instance.achievements.SlideOut();
+			PlayerProfileController.Instance.profileInfo.SlideOut();
+			profileInfo.Disappear();
+			achievements.Disappear();
+		}
+
+		public virtual void Populate(PlayerProfileController.player p, PlayerData pData)
+		{
+		}
+	}
+	public class PlayerProfileController : MonoBehaviour {
+		public class player
+		{
+			public int yonis;
+			public int level;
+			public int experience;
+			public int juicePoints;
+
+			public int teamId;
+
+			public long userTeamPoints;
+
+			/// <summary>
+			/// The avatar and name arguments are accepted but not stored.
+			/// </summary>
+			public player(string avatar, int playerYonis, string playerName, int playerLevel, int playerExp, int playerJP, int team, long playerTeamPoints)
+			{
+				yonis = playerYonis;
+				level = playerLevel;
+				experience = playerExp;
+				juicePoints = playerJP;
+				teamId = team;
+				userTeamPoints = playerTeamPoints;
+			}
+		}
+
+
+		private static PlayerProfileController instance = null;
+
+		public SlidingUIElement profileBlock;
+		public SlidingUIElement profileInfo;
+		public SlidingUIElement achievements;
+
+		public player playerProfile;
+
+		public DataController[] data;
+
+		public static PlayerProfileController Instance
+		{
+			get
+			{
+				return instance;
+			}
+		}
+
+		/// <summary>
+		/// Keeps the first instance; any later copy destroys its whole GameObject.
+		/// </summary>
+		private void Awake()
+		{
+			if (instance != null)
+			{
+				Destroy(this.gameObject);
+			}
+			else
+			{
+				instance = this;
+			}
+		}
+
+		// Use this for initialization
+		void Start ()
+		{
+			GetInformation();
+		}
+	
+		// Update is called once per frame
+		void Update () {
+			
+		}
+
+		void GetInformation()
+		{
+			playerProfile = new player(Toolbox.game.playerData.avatar,
+				Toolbox.game.playerData.myYonies,
+				Toolbox.game.playerData.displayName,
+				Toolbox.game.playerData.level,
+				Toolbox.game.playerData.experience,
+				Toolbox.game.playerData.juicePoints,
+				Toolbox.game.playerData.teamId,
+				Toolbox.game.playerData.teamExperienceContribution);
+		}
+
+		public void OpenProfile()
+		{
+			Toolbox.globalUI.ChangeUIStatus(UIStatus.OFF);
+			// The data is read again on open, so the values shown are current.
+			GetInformation();
+			profileBlock.SlideIn();
+		}
+
+		public void CloseProfile()
+		{
+			profileBlock.SlideOut();
+			Toolbox.globalUI.ChangeUIStatus(UIStatus.ON);
+        }
+
+		public void PlayerProfileClicked()
+		{
+			foreach (DataController i in data)
+			{
+				if (i is ProfileInfo)
+					((ProfileInfo)i).Open();
+			}
+		}
+
+		public void AchievementsClicked()
+		{
+			foreach (DataController i in data)
+			{
+				if (i is Achievements)
+					((Achievements)i).Open();
+			}
+		}
+		
+	}
+}

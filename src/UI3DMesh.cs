@@ -1,0 +1,33 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// ExecuteInEditMode together with OnValidate re-applies the mesh and materials in the editor
+/// whenever fields change.
+/// </summary>
+[RequireComponent(typeof(CanvasRenderer))]
+[ExecuteInEditMode]
+public class UI3DMesh:MonoBehaviour {
+    public Mesh TheMesh;
+    public List<Material> Materials;
+    private void ResetData() {
+        var controller = GetComponent<CanvasRenderer>();
+        controller.SetMesh(TheMesh);
+        
+        // The material count must be set before SetMaterial is called for slot indexes up to
+        // Count-1.
+        controller.materialCount = Materials.Count;
+    
+        for(int i = 0; i < Materials.Count; i++) {
+            controller.SetMaterial(Materials[i], i);   
+        }
+    }
+    
+    private void OnEnable() {
+        ResetData();
+    }
+    
+    private void OnValidate() {
+        ResetData();
+    }
+}
