@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class MovieController {
 
-    public static void RunTurtleMovie(System.Action callback)
+    public static void RunTurtleMovie(System.Action callback = null)
     {
         Handheld.PlayFullScreenMovie("turtle.mp4", Color.black, FullScreenMovieControlMode.CancelOnInput);        
         if (callback != null)

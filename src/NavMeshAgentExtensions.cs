@@ -3,8 +3,6 @@ using System.Collections;
 using System;
 using UnityEngine.AI;
 
-public delegate bool FlagGet();
-
 public static class NavMeshAgentExtensions{
 	/// <summary>
 	/// The semaphore request only takes effect under AdvancedBehaviour.StartCoroutine. If the agent

@@ -1,4 +1,3 @@
-using SocketIO;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

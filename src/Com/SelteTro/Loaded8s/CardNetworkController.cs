@@ -1,4 +1,3 @@
-using SocketIO;
 using UnityEngine;
 using UnityEngine.UI;
 

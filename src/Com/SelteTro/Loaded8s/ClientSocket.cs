@@ -7,7 +7,7 @@ using System.Text;
 using System.Collections.Generic;
 using UnityEngine;
 using Com.SelteTro.Loaded8s;
-using Com.SelteTro.Loaded8s.Serialization;
+using Serialization;
 using Loaded8sClientSocket;
 using Com.SelteTro.Loaded8s.Tools;
 

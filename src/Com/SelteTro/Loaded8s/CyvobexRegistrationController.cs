@@ -2,7 +2,6 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Com.SelteTro.Loginmodel;
 
 namespace Com.SelteTro.Loaded8s{
 	public class CyvobexRegistrationController : LoginHandler {

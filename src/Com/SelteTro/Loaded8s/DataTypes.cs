@@ -105,9 +105,11 @@ namespace Com.SelteTro.Loaded8s
     public enum GameType
     {
         Local = 0,
+        Undefined = 0,
         Network = 1,
 		Tutorial = 2,
-		CreateDrawDeck = 3
+		CreateDrawDeck = 3,
+		Quickplay = 4
     }
 	
     public interface ISceneController
@@ -192,7 +194,7 @@ namespace Com.SelteTro.Loaded8s
 		/// </summary>
 		void BuyTicket(City destination, int ticket, int type, Action<BuyItemResponse> callback);
 		void ResetLevelUp(Action<PlayerDataResponse> callback);
-		void InformTutorialEnd(string type, Action<NetworkResponse> callback);
+		void InformTutorialEnd(string type, Action<NetworkResponse> callback = null);
 		
         string serverIp { get; }
         string gameToken { get; }

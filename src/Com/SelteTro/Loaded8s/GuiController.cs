@@ -231,8 +231,8 @@ namespace Com.SelteTro.Loaded8s
                         pile.EvaluatedHand[1].Shaker.StartShake();
                         break;
                     case PokerHandType.TwoPair:
-                        pile.EvaluatedHand[0].Shaker.StartShake(timeOut: pile.EvaluatedHand[0].Shaker.duration, magnitude: pile.EvaluatedHand[0].Shaker.magnitude);
-                        pile.EvaluatedHand[1].Shaker.StartShake(timeOut: pile.EvaluatedHand[0].Shaker.duration, magnitude: pile.EvaluatedHand[0].Shaker.magnitude);
+                        pile.EvaluatedHand[0].Shaker.StartShake(duration: pile.EvaluatedHand[0].Shaker.duration, magnitude: pile.EvaluatedHand[0].Shaker.magnitude);
+                        pile.EvaluatedHand[1].Shaker.StartShake(duration: pile.EvaluatedHand[0].Shaker.duration, magnitude: pile.EvaluatedHand[0].Shaker.magnitude);
                         pile.EvaluatedHand[2].Shaker.StartShake();
                         pile.EvaluatedHand[3].Shaker.StartShake();
                         break;

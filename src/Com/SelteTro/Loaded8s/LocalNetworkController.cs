@@ -1,7 +1,6 @@
 namespace Com.SelteTro.Loaded8s
 {
     using Com.SelteTro.Loaded8s.GameTable;
-    using SimpleJSON;
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -2,10 +2,8 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Com.SelteTro;
-using Com.SelteTro.Loginmodel;
 using System.Text.RegularExpressions;
 using Facebook.Unity;
-using Telvotec.Loaded8s.Authentication;
 using UnityEngine.SocialPlatforms.GameCenter;
 
 namespace Com.SelteTro.Loaded8s

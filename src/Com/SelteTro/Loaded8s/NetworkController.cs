@@ -364,7 +364,7 @@ namespace Com.SelteTro.Loaded8s {
 			RegisterToTeamResponse res = new RegisterToTeamResponse();
 			var parameters = new { teamId };
 			SendToApi("RegisterToTeam", parameters, res, () => {
-				if (res.error == ErrorType.NONE) {
+				if (res.error == ErrorType.ALL_FINE) {
 					// This analytics lookup runs only when the join succeeded.
 					string teamName = TeamGlobalController.Instance.GetTeamData(teamId).name;
 					MixpanelAnalytics.JoinTeam(teamName);
@@ -390,7 +390,7 @@ namespace Com.SelteTro.Loaded8s {
 
 			SendToApi("Purchase", parameters, res, () => {
 
-				if(res.error == ErrorType.NONE) {
+				if(res.error == ErrorType.ALL_FINE) {
 					// Analytics only runs for BOTTLE, SPECIAL and HIDING items; other item types
 					// are not reported.
 					GameController.StoreItem item = GameController.Instance.storeItems.Find(ii => ii.id == itemId);
@@ -423,7 +423,7 @@ namespace Com.SelteTro.Loaded8s {
 
 			SendToApi("PurchaseCard", parameters, res, () => {
 
-				if(res.error == ErrorType.NONE) {
+				if(res.error == ErrorType.ALL_FINE) {
 					string itemName = deckId + " " + cardId;
 					
 					MixpanelAnalytics.Purchasing(itemName);
@@ -441,7 +441,7 @@ namespace Com.SelteTro.Loaded8s {
 			SendToApi("PurchaseAvatar", parameters, res, () => {
 				
 				
-				if(res.error == ErrorType.NONE) {
+				if(res.error == ErrorType.ALL_FINE) {
 					MixpanelAnalytics.Purchasing(avatarId);
 				}
 				
@@ -525,7 +525,7 @@ namespace Com.SelteTro.Loaded8s {
 			});
 		}
 
-		public void InformTutorialEnd(string type, Action<NetworkResponse> callback) {
+		public void InformTutorialEnd(string type, Action<NetworkResponse> callback = null) {
 			PlayerDataResponse res = new PlayerDataResponse();
 			var parameters = new {type = type.ToLower()};
 			
@@ -617,7 +617,7 @@ namespace Com.SelteTro.Loaded8s {
 				// error in a row (the count goes past 4), the count resets and the connection
 				// error screen opens.
 				if(callback != null) {
-					if(res.error == ErrorType.NONE) {
+					if(res.error == ErrorType.ALL_FINE) {
 						connectionFailed = 0;
 					}
 
@@ -728,7 +728,7 @@ namespace Com.SelteTro.Loaded8s {
 					          + ":\nError: " + res.error + "\n" + res.request.text);
 
 				}
-				if(res.error == ErrorType.NONE) {
+				if(res.error == ErrorType.ALL_FINE) {
 					connectionFailed = 0;
 					counter = 0;
 
@@ -754,7 +754,7 @@ namespace Com.SelteTro.Loaded8s {
 									reauthentications++;
 									if(reauthentications < 3) {
 										SendToApi(loginParams.path, loginParams.parameters, aRes, () => {
-											if(aRes.error == ErrorType.NONE) {
+											if(aRes.error == ErrorType.ALL_FINE) {
 												// The error is reset to NONE so the retried request
 												// does not start out looking like a failure.
 												res.error = aRes.error;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Collections;
-using VDataStore;
 using Com.SelteTro.Loaded8s.Achievements;
 
 namespace Com.SelteTro.Loaded8s

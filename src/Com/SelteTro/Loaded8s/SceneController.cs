@@ -167,7 +167,7 @@ namespace Com.SelteTro.Loaded8s
                 if (data.currentLocation != location && (location & unsavedLocations) == 0 && !data.tutorial)
                 {
                     Toolbox.network.UpdateLocation(location.ToString(), (l.type == LocationType.Casino), (response) => {
-                        if (response.error != NetworkError.NONE)
+                        if (response.error != ErrorType.ALL_FINE)
                         {
                             Debug.LogError("Faield to update user location: " + response.error + ": " + response.errorMsg);
                         }

@@ -1,4 +1,4 @@
-using Com.SelteTro.Loaded8s.Serialization;
+using Serialization;
 using Com.SelteTro.Loaded8s.Tools;
 using Com.SelteTro.Loaded8s.GameTable;
 

@@ -56,7 +56,7 @@ namespace Com.SelteTro.Loaded8s.Characters {
 
                         // A failed request falls back to an empty list, so every tagged character
                         // then gets a bot name.
-                        if (response.error == Error.NONE) {
+                        if (response.error == ErrorType.ALL_FINE) {
                             players = new List<GetPlayersResponse.Player>(response.players);
                         } else {
                             players = new List<GetPlayersResponse.Player>();

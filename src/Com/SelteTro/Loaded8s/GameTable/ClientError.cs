@@ -1,4 +1,3 @@
-using Com.SelteTro.Loaded8s.APIController.Exceptions;
 using UnityEngine;
 
 namespace Com.SelteTro.Loaded8s.GameTable {

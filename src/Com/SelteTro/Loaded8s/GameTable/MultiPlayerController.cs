@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using Random = UnityEngine.Random;
-using Com.SelteTro.Loaded8s.Deck;
 using Com.SelteTro.Loaded8s.Practice;
 using Com.SelteTro.Loaded8s.Tools;
 

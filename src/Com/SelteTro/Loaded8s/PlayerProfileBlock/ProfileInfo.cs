@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.Purchasing.Security;
-using Com.SelteTro.Loaded8s.Levels;
 using Serialization;
 
 namespace Com.SelteTro.Loaded8s.PlayerProfileBlock

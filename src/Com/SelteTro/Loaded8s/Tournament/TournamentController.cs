@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TMPro;
 using Serialization;
 
 namespace Com.SelteTro.Loaded8s.Tournament
@@ -65,7 +64,7 @@ namespace Com.SelteTro.Loaded8s.Tournament
 							Debug.Log("Error occured during GetTournament: "+res.errorMsg);
 							break;
 						
-						case ErrorType.CleanResponse:
+						case ErrorType.ALL_FINE:
 							tournamentData = new TournamentData(res);
 							// Stored so GetTime can subtract the seconds elapsed since this
 							// response from the countdown.
