@@ -13,13 +13,23 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         readonly List<Delegate> calls = new List<Delegate>();
+        readonly List<Delegate> persistentCalls = new List<Delegate>();
 
         protected void Add(Delegate call) { calls.Add(call); }
 
         protected void Remove(Delegate call) { calls.Remove(call); }
 
+        /// <summary>The host's part: a listener wired in the scene file. It runs before the
+        /// runtime ones and RemoveAllListeners keeps it, as in the engine.</summary>
+        protected void AddPersistent(Delegate call) { persistentCalls.Add(call); }
+
         // A copy, so that a listener may add or remove listeners while the event runs.
-        protected Delegate[] Calls() { return calls.ToArray(); }
+        protected Delegate[] Calls()
+        {
+            var all = new List<Delegate>(persistentCalls);
+            all.AddRange(calls);
+            return all.ToArray();
+        }
 
         public void RemoveAllListeners() { calls.Clear(); }
     }
@@ -29,6 +39,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { Add(call); }
         public void RemoveListener(UnityAction call) { Remove(call); }
+        public void AddPersistentListener(UnityAction call) { AddPersistent(call); }
 
         public void Invoke()
         {

@@ -1,0 +1,47 @@
+// The host: does what the Unity player does when the game starts, and delivers input from
+// standard input, one command a line (click NAME, type NAME TEXT, drag FROM TO, screen, quit).
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Threading;
+using Loaded8sServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Example
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            Application.persistentDataPath = Path.GetFullPath(args.Length > 0 ? args[0] : "player-data");
+            using (var server = new StandInServer())
+            {
+                server.Start();
+                WWW.apiBaseUrl = server.ApiUrl;
+                Player.RegisterScenes();
+                SceneManager.LoadScene(0);
+
+                var lines = new BlockingCollection<string>();
+                var reader = new Thread(() => {
+                    string line;
+                    while ((line = Console.ReadLine()) != null) lines.Add(line);
+                    lines.Add("quit");
+                }) { IsBackground = true };
+                reader.Start();
+
+                var host = new Host();
+                while (!Application.quitRequested)
+                {
+                    DateTime frameStart = DateTime.UtcNow;
+                    string command;
+                    if (!host.Busy && lines.TryTake(out command) && !host.Run(command)) break;
+                    host.Step();
+                    TimeSpan left = TimeSpan.FromSeconds(Engine.FrameTime) - (DateTime.UtcNow - frameStart);
+                    if (left > TimeSpan.Zero) Thread.Sleep(left);
+                }
+            }
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,60 @@
+// Stand-in of the game's servers, for running the client here: it starts the HTTP API and the
+// table server on 127.0.0.1, each on a free port, sharing one in-memory store.
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace Loaded8sServer {
+	public sealed class StandInServer : IDisposable {
+		private readonly GameData data = new GameData();
+		private HttpListener http;
+		private TableServer tables;
+		private ApiHandler api;
+
+		public string ApiUrl { get; private set; }
+
+		public int TablePort {
+			get { return tables != null ? tables.Port : 0; }
+		}
+
+		public StandInServer() {
+		}
+
+		public void Start() {
+			tables = new TableServer(data);
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			ApiUrl = "http://127.0.0.1:" + port + "/";
+			http = new HttpListener();
+			http.Prefixes.Add(ApiUrl);
+			http.Start();
+			api = new ApiHandler(data, tables, ApiUrl);
+			new Thread(Listen) { IsBackground = true }.Start();
+		}
+
+		private void Listen() {
+			while(http != null && http.IsListening) {
+				try {
+					HttpListenerContext context = http.GetContext();
+					ThreadPool.QueueUserWorkItem(_ => api.Handle(context));
+				}
+				catch(Exception) {
+				}
+			}
+		}
+
+		public void Dispose() {
+			if(http != null) {
+				HttpListener listener = http;
+				http = null;
+				listener.Close();
+			}
+			if(tables != null) {
+				tables.Stop();
+			}
+		}
+	}
+}
