@@ -82,11 +82,16 @@ namespace Example
         {
             Vector2 start = PointerInput.ScreenPoint(from), end = PointerInput.ScreenPoint(to);
             pending.Enqueue(() => PointerInput.Press(start, from));
+            // The drag starts with a small move, as the engine starts one past a few pixels.
+            Vector2 way = end - start;
+            float length = way.magnitude;
+            Vector2 nudge = length > 0f ? way * (Math.Min(10f, length) / length) : way;
+            pending.Enqueue(() => PointerInput.Move(start + nudge, null));
             const int steps = 8;
             for (int i = 1; i <= steps; i++)
             {
                 float t = i / (float)steps;
-                pending.Enqueue(() => PointerInput.Move(start + (end - start) * t, t < 1f ? null : to));
+                pending.Enqueue(() => PointerInput.Move(start + nudge + (way - nudge) * t, t < 1f ? null : to));
             }
             pending.Enqueue(() => PointerInput.Release(to));
         }

@@ -20,7 +20,12 @@ namespace Example
                 server.Start();
                 WWW.apiBaseUrl = server.ApiUrl;
                 Player.RegisterScenes();
-                SceneManager.LoadScene(0);
+                // --game practice|tutorial|match: the "Game" scene once the login shows (Scenes/GameScene.cs).
+                int game = Array.IndexOf(args, "--game");
+                if (game > 0 && game + 1 < args.Length) Scenes.GameScene.OpenFromHost(args[game + 1]);
+                // --offline-table: the table scene alone, with no online location (an offline match).
+                if (Array.IndexOf(args, "--offline-table") > 0) SceneManager.LoadScene("Table");
+                else SceneManager.LoadScene(0);
 
                 var lines = new BlockingCollection<string>();
                 var reader = new Thread(() => {

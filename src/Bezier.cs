@@ -101,7 +101,7 @@ public class Bezier {
 	}
 
 	private Vector3 CalcNormal(float t, Vector3 tan, Vector3 r){
-	    return new Vector3(tan.x*r.x*r.x+tan.y*(r.x*r.y-r.z)+tan.z*(r.x*r.z-r.y), tan.x*(r.x*r.y+r.z)+tan.y*(r.y*r.y)+tan.z*(r.y*r.z-r.x), tan.x*(r.x*r.z-r.y)+tan.y*(r.y*r.z+r.x)+tan.z*(r.z*r.z)).normalized;
+	    return new Vector3(tan.x*r.x*r.x+tan.y*(r.x*r.y-r.z)+tan.z*(r.x*r.z+r.y), tan.x*(r.x*r.y+r.z)+tan.y*(r.y*r.y)+tan.z*(r.y*r.z-r.x), tan.x*(r.x*r.z-r.y)+tan.y*(r.y*r.z+r.x)+tan.z*(r.z*r.z)).normalized;
 	}
 
 	public Vector3 GetPoint(float t){

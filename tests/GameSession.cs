@@ -42,15 +42,21 @@ public sealed class GameSession : IDisposable
         while (!condition())
         {
             if (DateTime.UtcNow > end) throw new TimeoutException("Timed out waiting for " + (what ?? "the condition"));
-            host.Step();
-            Thread.Sleep(1);
+            Step();
         }
+    }
+
+    /// <summary>A frame; frames run faster than real time except while a request is under way.</summary>
+    void Step()
+    {
+        host.Step();
+        Thread.Sleep(WWW.inFlight > 0 ? (int)(Engine.FrameTime * 1000) : 1);
     }
 
     /// <summary>Runs the given number of frames.</summary>
     public void Run(int frames)
     {
-        for (int i = 0; i < frames; i++) { host.Step(); Thread.Sleep(1); }
+        for (int i = 0; i < frames; i++) Step();
     }
 
     public static GameObject Find(string name) { return Example.Host.Find(name); }

@@ -54,6 +54,7 @@ namespace Example.Scenes
             InputField displayName = Example.Build.Input("DisplayName", signUp);
             InputField email = Example.Build.Input("Email", signUp);
             Button registerButton = Example.Build.Button("Register Button", signUp, "Sign up");
+            Button createAccountButton = Example.Build.Button("Create Account Button", signUp, "Create account");
 
             DisappearingUIElement spinner = Example.Build.Panel("Spinner", ui);
             Example.Build.Label("Spinner Text", spinner.transform, "Signing in...");
@@ -89,7 +90,7 @@ namespace Example.Scenes
             Example.Build.Add<FacebookController>(Example.Build.Object("Facebook Login", login.transform));
             Example.Build.Add<GoogleController>(Example.Build.Object("Google Login", login.transform));
             Example.Build.Add<GameCenterController>(Example.Build.Object("Game Center Login", login.transform));
-            Example.Build.Add<CyvobexRegistrationController>(Example.Build.Object("Registration", login.transform), c => {
+            CyvobexRegistrationController registration = Example.Build.Add<CyvobexRegistrationController>(Example.Build.Object("Registration", login.transform), c => {
                 c.usernameField = username;
                 c.passwordField = password;
                 c.emailField = email;
@@ -113,6 +114,7 @@ namespace Example.Scenes
 
             loginButton.onClick.AddPersistentListener(rest.AuthenticateUser);
             registerButton.onClick.AddPersistentListener(rest.RegisterUser);
+            createAccountButton.onClick.AddPersistentListener(registration.Register);
             guestButton.onClick.AddPersistentListener(guest.Authenticate);
             facebookButton.onClick.AddPersistentListener(loginController.LoginThroughFacebook);
             googleButton.onClick.AddPersistentListener(() => loginController.LoginThroughGooglePlay(true));

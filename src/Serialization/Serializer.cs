@@ -75,9 +75,9 @@ namespace Serialization
 			// Handle primitive types (char, sbyte, byte, short, ushort, int, uint, long, ulong, float, double) 
 			else if( type.IsPrimitive )
 			{
-				// The parser yields long for whole numbers and double for fractions, so each type
-				// only accepts its matching JSON form. A mismatch, or a primitive not listed here,
-				// leaves this branch and gets the default at the end.
+				// The parser yields long for whole numbers and double for fractions: float and
+				// double take both, int and long whole numbers only. A mismatch, or a primitive not
+				// listed here, leaves this branch and gets the default at the end.
 				if( type == typeof (int) )
 				{
 					if( jsonObj is long )
@@ -106,17 +106,17 @@ namespace Serialization
 
 				else if( type == typeof (float) )
 				{
-					if( jsonObj is double )
+					if( jsonObj is double || jsonObj is long )
 					{
 						// Narrowing loses precision, for example 0.1 becomes 0.100000001490116.
-						return (float)( (double)jsonObj );
+						return Convert.ToSingle( jsonObj );
 					}
 				}
 
 				else if( type == typeof (double) )
 				{
-					if( jsonObj is double )
-						return (double)( jsonObj );
+					if( jsonObj is double || jsonObj is long )
+						return Convert.ToDouble( jsonObj );
 				}
 			}
 
@@ -276,9 +276,9 @@ namespace Serialization
 		/// <param name="obj">Object.</param>
 		public static string Serialize( object obj )
 		{
-			// Simply return null for null objects
+			// JSON null for null objects
 			if( obj == null )
-				return null;
+				return "null";
 
 			Type type = obj.GetType();
 
@@ -405,8 +405,6 @@ namespace Serialization
 						retFieldName = retFieldName.Replace(">",string.Empty);
 					}
 
-					// A null field serializes to null, which appends nothing after the colon, so
-					// the output is not valid JSON.
 					retVal.Append( "\"" + retFieldName + "\": " + Serialize( fields[ fieldId ].GetValue( obj ) ) );
 				}
 

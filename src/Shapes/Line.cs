@@ -110,7 +110,7 @@ namespace Shapes {
 
 		public bool OnLine (Vector3 point, float distanceAllowence = 0) {
 			Vector3 n = VMath.ProjectPointOnLineSegment(point1, point2, point);
-			return (n - point).magnitude < distanceAllowence;
+			return (n - point).magnitude <= distanceAllowence;
 		}
 
 		public Vector3 ProjectOnLine(Vector3 point) {

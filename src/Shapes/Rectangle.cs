@@ -120,10 +120,9 @@ namespace Shapes {
 				_normal = (n1 + n2).normalized;
 			}
 
-			// These are sums of two unit vectors, so width and height range from 0 to 2 and ignore
-			// side length. Two parallel sides pointing the same way give 2.
-			_width = ((p1 - p2).normalized + (p3 - p4).normalized).magnitude;
-			_height = ((p1 - p3).normalized + (p2 - p4).normalized).magnitude;
+			// The mean length of the two opposite sides.
+			_width = ((p1 - p2) + (p3 - p4)).magnitude / 2;
+			_height = ((p1 - p3) + (p2 - p4)).magnitude / 2;
 			Vector3 c;
 			// Intersects line p1-p4 with line p2-p3. The returned bool is ignored.
 			VMath.LineLineIntersection(out c, p1, p4, p2, p3);

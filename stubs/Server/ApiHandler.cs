@@ -134,6 +134,9 @@ namespace Loaded8sServer {
 				return new JObject();
 			case "GetInitData":
 				return data.InitData(apiUrl);
+			// Public, as the init data: the client asks for it from the loading scene, before sign-in.
+			case "GetTournament":
+				return Tournament();
 			case "RegisterUser":
 				return RegisterUser(form);
 			case "AuthenticateUser": {
@@ -248,8 +251,6 @@ namespace Loaded8sServer {
 			}
 			case "RegisterToTeam":
 				return RegisterToTeam(me, IntField(form, "teamId"));
-			case "GetTournament":
-				return Tournament();
 			case "GetServer":
 				return new JObject { ["ip"] = "127.0.0.1", ["port"] = tables.Port, ["token"] = tables.NewTicket(me, null, false, 0, null) };
 			case "CreateRoom":
@@ -431,13 +432,14 @@ namespace Loaded8sServer {
 			return data.Profile(me);
 		}
 
-		/// <summary>One daily tournament of all teams, in phase 0 until the end of the day (UTC).</summary>
+		/// <summary>One daily tournament of all teams, in phase 0 until the end of the day (UTC); the
+		/// teams are spread over the quarters of the 32-slot bracket (indexes 0, 8, 16, 24).</summary>
 		private JObject Tournament() {
 			DateTime now = DateTime.UtcNow;
 			JObject teams = new JObject();
 			int slot = 0;
 			foreach(int id in data.teams.Keys) {
-				teams["t" + id] = new JObject { ["BracketIndex"] = slot++, ["Phases"] = new JObject { ["p0"] = (int)data.TeamPoints(id) } };
+				teams["t" + id] = new JObject { ["BracketIndex"] = 8 * slot++, ["Phases"] = new JObject { ["p0"] = (int)data.TeamPoints(id) } };
 			}
 			JArray active = new JArray(data.teams.Keys.ToArray());
 			return new JObject {

@@ -32,6 +32,9 @@ namespace Loaded8sServer {
 		public DateTime lastBonus = DateTime.MinValue;
 		public Dictionary<string, bool> flags = new Dictionary<string, bool>();
 		public bool jp25Claimed;
+		// Achievement counts by key (the client's AchievementsKey names), and the current win streak.
+		public Dictionary<string, int> achievementCounts = new Dictionary<string, int>();
+		public int winStreak;
 
 		public bool EligibleForBonus {
 			get { return lastBonus.Date != DateTime.UtcNow.Date; }
@@ -92,6 +95,12 @@ namespace Loaded8sServer {
 			new[] { "Queenie", "7", "a3f" }, new[] { "Ace Malone", "20", "a1m" }, new[] { "Dot Diamond", "5", "a1f" }
 		};
 
+		// The achievements: key, name, description and the count needed for each star.
+		public static readonly object[][] Achievements = {
+			new object[] { "WinGames", "Winner", "Win games", new[] { 1, 10, 50 } },
+			new object[] { "WinInARow", "On a roll", "Win games in a row", new[] { 3, 5, 10 } }
+		};
+
 		public GameData() {
 			string[] deckNames = { "red", "blue", "green", "black", "gold" };
 			AddItems(BOTTLE, "bottle_beer:100", "bottle_wine:250", "bottle_whiskey:500", "bottle_champagne:1000");
@@ -111,11 +120,11 @@ namespace Loaded8sServer {
 			}
 			packs[3].bestOffer = true;
 
-			AddCity("NewYork", "New York", "NY", 1, "BannanaKabanna", "Miami:300,LosAngeles:600,Princeton:150,LasVegas:700", "Princeton:50");
+			AddCity("NewYork", "New York", "NY", 1, "BannanaKabanna", "Miami:300,LosAngeles:600,Princeton:150,SanJose:700", "Princeton:50");
 			AddCity("Princeton", "Princeton", "PR", 1, "The8Princeton", "NewYork:150", "NewYork:50");
 			AddCity("Miami", "Miami", "MI", 3, "Winwin", "NewYork:300,LosAngeles:500", "");
-			AddCity("LosAngeles", "Los Angeles", "LA", 5, "DicePalace", "NewYork:600,Miami:500,LasVegas:250", "");
-			AddCity("LasVegas", "Las Vegas", "LV", 8, "The8", "LosAngeles:250,NewYork:700", "");
+			AddCity("LosAngeles", "Los Angeles", "LA", 5, "DicePalace", "NewYork:600,Miami:500,SanJose:250", "");
+			AddCity("SanJose", "San Jose", "SJ", 8, "The8", "LosAngeles:250,NewYork:700", "");
 		}
 
 		private void AddItems(int type, params string[] idCosts) {
@@ -174,6 +183,35 @@ namespace Loaded8sServer {
 			}
 		}
 
+		/// <summary>Counts a match toward the achievements.</summary>
+		public void CountMatch(Account a, bool won) {
+			a.winStreak = won ? a.winStreak + 1 : 0;
+			int count;
+			a.achievementCounts.TryGetValue("WinGames", out count);
+			a.achievementCounts["WinGames"] = count + (won ? 1 : 0);
+			a.achievementCounts.TryGetValue("WinInARow", out count);
+			a.achievementCounts["WinInARow"] = Math.Max(count, a.winStreak);
+		}
+
+		/// <summary>The player's standing in each achievement with a star reached: the last star
+		/// reached (0 is the first), "Achieved" once all are, and the count.</summary>
+		private static JObject AchievementStatuses(Account a) {
+			JObject statuses = new JObject();
+			foreach(object[] def in Achievements) {
+				int count;
+				a.achievementCounts.TryGetValue((string)def[0], out count);
+				int[] goals = (int[])def[3];
+				int reached = goals.Count(g => count >= g);
+				if(reached > 0) {
+					string[] stars = { "One", "Two", "Three" };
+					statuses[(string)def[0]] = new JObject {
+						["state"] = reached == goals.Length ? "Achieved" : "Progress", ["star"] = stars[reached - 1], ["progress"] = count
+					};
+				}
+			}
+			return statuses;
+		}
+
 		/// <summary>The profile with the keys that PlayerData.UpdateData reads.</summary>
 		public JObject Profile(Account a) {
 			List<Account> ranked = accounts.OrderByDescending(x => x.level).ThenByDescending(x => x.experience).ToList();
@@ -196,7 +234,7 @@ namespace Loaded8sServer {
 				["levelUp"] = a.levelUp,
 				["eligableForBonus"] = a.EligibleForBonus,
 				["flags"] = JObject.FromObject(a.flags),
-				["achievements"] = new JObject()
+				["achievements"] = AchievementStatuses(a)
 			};
 		}
 
@@ -249,7 +287,9 @@ namespace Loaded8sServer {
 				["topPlayer"] = topPlayer,
 				["minimalVersion"] = "2.0.0",
 				["cities"] = cityList,
-				["achievements"] = new JArray(),
+				["achievements"] = new JArray(Achievements.Select(d => new JObject {
+					["key"] = (string)d[0], ["name"] = (string)d[1], ["description"] = (string)d[2], ["goals"] = new JArray((int[])d[3])
+				})),
 				["appleLink"] = apiUrl + "store/apple",
 				["googleLink"] = apiUrl + "store/google"
 			};

@@ -1,6 +1,7 @@
 // Stand-in of the game's servers, for running the client here: it starts the HTTP API and the
 // table server on 127.0.0.1, each on a free port, sharing one in-memory store.
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -17,6 +18,9 @@ namespace Loaded8sServer {
 		public int TablePort {
 			get { return tables != null ? tables.Port : 0; }
 		}
+
+		/// <summary>While set, every HTTP request is refused (503), as when the network is down.</summary>
+		public bool Offline { get; set; }
 
 		public StandInServer() {
 		}
@@ -39,9 +43,25 @@ namespace Loaded8sServer {
 			while(http != null && http.IsListening) {
 				try {
 					HttpListenerContext context = http.GetContext();
+					if(Offline) {
+						context.Response.StatusCode = 503;
+						context.Response.Close();
+						continue;
+					}
 					ThreadPool.QueueUserWorkItem(_ => api.Handle(context));
 				}
 				catch(Exception) {
+				}
+			}
+		}
+
+		/// <summary>As when time passes: every session ends (a call with its token gets code 350)
+		/// and every PIN sent runs out.</summary>
+		public void Expire() {
+			lock(data.sync) {
+				data.sessions.Clear();
+				foreach(string email in new List<string>(data.pins.Keys)) {
+					data.pins[email] = new KeyValuePair<int, DateTime>(data.pins[email].Key, DateTime.MinValue);
 				}
 			}
 		}

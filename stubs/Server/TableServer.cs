@@ -496,6 +496,7 @@ namespace Loaded8sServer {
 				int xp = (winner == i ? 100 : winner < 0 ? 50 : 30) / (t.practice ? 5 : 1);
 				int jp = t.practice ? 0 : won[i].Count;
 				Reward(s.account, yonies, xp, jp);
+				data.CountMatch(s.account, winner == i);
 				List<string> bestCards = s.piles.piles[best[i]].Select(c => c.Key).ToList();
 				string bestType = Cards.HandNames[scores[i][best[i]][0]];
 				JArray opponentPiles = new JArray(o.piles.piles.Select(p => new JObject {

@@ -440,7 +440,7 @@ namespace UnityEngine
             }
             bool nowActive = gameObject.activeInHierarchy;
             if (wasActive != nowActive) Engine.HierarchyActivationChanged(gameObject, nowActive);
-            if (newParent != null) Engine.CallMessage(newParent, "OnTransformChildrenChanged", null);
+            if (newParent != null) newParent.gameObject.SendMessage("OnTransformChildrenChanged");
         }
 
         static float Div(float a, float b) { return b == 0f ? a : a / b; }
@@ -718,6 +718,8 @@ namespace UnityEngine
                 object copy = Activator.CreateInstance(type, true);
                 foreach (FieldInfo f in SerializedFields(type))
                     f.SetValue(copy, CopyValue(f.GetValue(value), map));
+                if (value is Events.UnityEventBase)
+                    ((Events.UnityEventBase)value).CopyPersistentTo((Events.UnityEventBase)copy, o => CopyValue(o, map));
                 return copy;
             }
             return value;

@@ -1,6 +1,6 @@
 // Stands in for the Unity engine's UnityEngine.Events (for running the game's scripts here):
 // UnityAction and UnityEvent with real listener lists. Listeners added with AddListener are
-// runtime ones, as in the engine: Instantiate does not copy them.
+// runtime ones, as in the engine: Instantiate does not copy them (it copies the scene-file ones).
 using System;
 using System.Collections.Generic;
 
@@ -32,6 +32,17 @@ namespace UnityEngine.Events
         }
 
         public void RemoveAllListeners() { calls.Clear(); }
+
+        /// <summary>Instantiate's part: the scene-file listeners go with the copy, pointed at the
+        /// copies of their targets inside the copied tree, as in the engine.</summary>
+        internal void CopyPersistentTo(UnityEventBase copy, Func<object, object> mapTarget)
+        {
+            foreach (Delegate call in persistentCalls)
+            {
+                object target = call.Target is Object ? mapTarget(call.Target) : call.Target;
+                copy.persistentCalls.Add(target == call.Target ? call : Delegate.CreateDelegate(call.GetType(), target, call.Method));
+            }
+        }
     }
 
     [Serializable]

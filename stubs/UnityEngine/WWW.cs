@@ -16,6 +16,11 @@ namespace UnityEngine
 		// goes to this base URL instead, the rest of the path kept. Null: no rewrite.
 		public static string apiBaseUrl;
 
+		// The requests under way: a host that runs frames faster than real time keeps to real time
+		// while one is, so that the scripts' timeouts (counted in frame time) mean what they say.
+		static int requestsInFlight;
+		public static int inFlight { get { return Volatile.Read(ref requestsInFlight); } }
+
 		static readonly string[] apiHosts = {
 			"https://api.loaded8s.example/",
 			"https://test-api.loaded8s.example/"
@@ -80,6 +85,7 @@ namespace UnityEngine
 					}
 				}
 			}
+			Interlocked.Increment(ref requestsInFlight);
 			Thread thread = new Thread(() => Send(url, postData, contentType, local));
 			thread.IsBackground = true;
 			thread.Start();
@@ -132,6 +138,7 @@ namespace UnityEngine
 				body = received;
 				done = true;
 			}
+			Interlocked.Decrement(ref requestsInFlight);
 		}
 
 		static byte[] ReadAll(HttpWebResponse response)

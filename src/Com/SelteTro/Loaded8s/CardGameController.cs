@@ -636,9 +636,9 @@ namespace Com.SelteTro.Loaded8s
                 }
                 else
                 {
-                    // CanAddToPiles changes the row counters on each call, and it runs twice here.
-                    GuiController.SetGlowies(CanAddToPiles());
+                    // CanAddToPiles changes the row counters on each call, so it runs once.
                     availablePiles = CanAddToPiles();
+                    GuiController.SetGlowies(availablePiles);
                 }
                 GuiController.IsReadyForMoveInput = true;
                 GuiController.table.drawPile.StartPulsing();

@@ -106,11 +106,9 @@ namespace Com.SelteTro.Loaded8s {
 		}
 
 		/// <summary>
-		/// Load also runs from the pointer-down handler, so one tap can run it twice: on press and
-		/// again on click.
+		/// A tap loads once, on click; the press itself loads nothing.
 		/// </summary>
 		public void OnPointerDown(PointerEventData eventData) {
-			Load();
 		}
 
 		/// <summary>

@@ -82,6 +82,8 @@ namespace Com.SelteTro.Loaded8s
             Toolbox.game = this;
             DontDestroyOnLoad(transform.root.gameObject);
             IAPController = new IAPController();
+            // The language chosen in the settings (LanguageButton) holds from the start on.
+            if (persistentData.language != null) SmartLocalization.LanguageManager.Instance.ChangeLanguage(persistentData.language);
         }
 
         void Start()

@@ -358,6 +358,7 @@ namespace Com.SelteTro.Loaded8s
 			}
 		}
 		public void Open(){
+			if (open) return; // called by both CityController.StartAsLogin and Start
 			open = true;
 			BlurFader.BlurAll ();
 			mainPanel.gameObject.SetActive (true);

@@ -117,6 +117,8 @@ namespace Com.SelteTro.Loaded8s
             waitingForPlacement = false;
             waitingForSwipe = false;
             ClearHighlights();
+            // The pile's glow, lit by DrawCard, goes out with the turn.
+            game.GuiController.StopAllGlowy();
             After(TurnDelay, OpponentTurn);
         }
 

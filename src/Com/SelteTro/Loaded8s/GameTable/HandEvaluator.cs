@@ -207,7 +207,12 @@ namespace Com.SelteTro.Loaded8s.GameTable
                 sortedCards.Add(new CardData(card));
             }
             sortedCards.Sort();
-            // Sorted[0] throws on an empty pile, since the count check comes only later.
+            // Fewer than two cards always scores as high card and never raises an event.
+            if (sortedCards.Count < 2)
+            {
+                lastHand = new Hand(PokerHandType.HighCard, pilesData[pile].index, pile.cardsInPile);
+                return false;
+            }
             if (sortedCards[0].rank == Rank.Two && sortedCards[sortedCards.Count - 1].rank == Rank.Ace)
             {
                 //If we have a 2 at the start, and an ace at the end, we have to shift the ace to the
@@ -241,7 +246,8 @@ namespace Com.SelteTro.Loaded8s.GameTable
                     {
                         allSameSuit = false;
                     }
-                    loadedSuitTempCard = null;
+                    // A second loaded card in a row keeps the card to compare with.
+                    if (curr.suit != Suit.Loaded) loadedSuitTempCard = null;
                 }
                 else if (curr.suit == Suit.Loaded)
                 {
@@ -274,13 +280,6 @@ namespace Com.SelteTro.Loaded8s.GameTable
              */
             PokerHandType handType = PokerHandType.HighCard;
             List<Card> involvedCards = new List<Card>();
-
-            // Fewer than two cards always scores as high card and never raises an event.
-            if (sortedCards.Count < 2)
-            {
-                lastHand = new Hand(PokerHandType.HighCard, pilesData[pile].index, pile.cardsInPile);
-                return false;
-            }
 
             /**
              * The Straight, Flush, and Straight Flush all depend on the principle that there

@@ -7,8 +7,32 @@ namespace Com.SelteTro.Loaded8s.PlayerProfileBlock {
 		public UnityEngine.UI.Text textB;
 		public UnityEngine.UI.Text textC;
 
+		/// <summary>
+		/// One line for each achievement of the init data: its name (textA), the stars reached of
+		/// its goals (textB) and the player's count toward the next goal, or "Done" (textC).
+		/// </summary>
 		public override void Populate(PlayerProfileController.player p, PlayerData pData)
 		{
+			System.Text.StringBuilder names = new System.Text.StringBuilder();
+			System.Text.StringBuilder stars = new System.Text.StringBuilder();
+			System.Text.StringBuilder progress = new System.Text.StringBuilder();
+			foreach(Com.SelteTro.Loaded8s.Achievements.Achievement a in Toolbox.game.initData.achievements)
+			{
+				Com.SelteTro.Loaded8s.Achievements.AchievementStatus status = null;
+				if(pData.achievements != null)
+				{
+					pData.achievements.TryGetValue(a.key, out status);
+				}
+				// A status means its star is reached; none means no star yet.
+				int reached = status == null ? 0 : status.state == Com.SelteTro.Loaded8s.Achievements.State.Achieved ? a.goals.Length : (int)status.star + 1;
+				bool done = reached >= a.goals.Length;
+				names.AppendLine(a.name);
+				stars.AppendLine(System.Math.Min(reached, a.goals.Length) + "/" + a.goals.Length);
+				progress.AppendLine(done ? "Done" : (status != null ? status.progress : 0) + "/" + a.goals[reached]);
+			}
+			textA.text = names.ToString().TrimEnd();
+			textB.text = stars.ToString().TrimEnd();
+			textC.text = progress.ToString().TrimEnd();
 		}
 
 		public override void Open()

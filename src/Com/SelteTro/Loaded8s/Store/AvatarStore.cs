@@ -84,7 +84,7 @@ namespace Com.SelteTro.Loaded8s.Store{
             else
             {
                 dav.selectBtn.interactable = true;
-                dav.selectBtn.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("select");
+                dav.selectBtn.GetComponentInChildren<Text> (true).text = LanguageManager.Instance.GetTextValue ("select");
             }
 		}
 

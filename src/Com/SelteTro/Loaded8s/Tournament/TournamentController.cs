@@ -105,7 +105,11 @@ namespace Com.SelteTro.Loaded8s.Tournament
 			{
 				// At phase 0 the slot maps to a bracket index, which counts only if it appears in
 				// the active list for the phase originally asked for.
-				int bracketIndex = tournamentData.bracketIndexCrossRef[bracketId];
+				int bracketIndex;
+				if(!tournamentData.bracketIndexCrossRef.TryGetValue(bracketId, out bracketIndex))
+				{
+					return -1;
+				}
 				foreach(int team in tournamentData.phasedActiveTeams[orignalPhase])
 				{
 					if(team == bracketIndex)

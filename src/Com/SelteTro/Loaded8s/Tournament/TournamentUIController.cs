@@ -168,7 +168,11 @@ namespace Com.SelteTro.Loaded8s.Tournament
 				{
 					int teamId = Toolbox.tournament.GetTeamIdAtBracket(view.bracketId, view.phase);				
 					TeamsInTournament.TeamUI tui = tit.GetTeamUI(teamId);
-					if(view.phase == 0)
+					if(tui == null)
+					{
+						view.Populate(tit.noTeamSprite, 0, teamId);
+					}
+					else if(view.phase == 0)
 					{
 						view.Populate(tui.beginIcon, Toolbox.tournament.GetPoints(view.phase, teamId), teamId);
 					}
