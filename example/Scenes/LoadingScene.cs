@@ -47,8 +47,9 @@ namespace Example.Scenes
             });
             Example.Build.Add<TeamGlobalController>(Example.Build.Object("Teams", services.transform), t => {
                 t.teams = new List<TeamGlobalController.TeamInfo>();
-                for (int id = 1; id <= 8; id++)
-                    t.teams.Add(new TeamGlobalController.TeamInfo { id = id, name = "Team " + id, sprite = new Sprite { name = "team" + id } });
+                string[] names = { "Sharks", "Eagles", "Wolves", "Tigers" };
+                for (int id = 1; id <= names.Length; id++)
+                    t.teams.Add(new TeamGlobalController.TeamInfo { id = id, name = names[id - 1], sprite = new Sprite { name = "team" + id } });
             });
 
             Example.Build.Add<GameController>(services, g => {
