@@ -140,6 +140,9 @@ public class GameSceneTests
             game.Click("Back Button");
             game.RunUntil(() => GameSession.Find("Negative Button") != null);
             game.Click("Negative Button");
+            // The forfeit goes out on the socket's threads; leaving the scene kills the socket, which
+            // at the game's frame rate comes long after.
+            System.Threading.Thread.Sleep(300);
             game.RunUntil(() => Toolbox.scene.currentLocation.location == Location.City, what: "leaving the table");
             // The forfeit closed the table: there is no game to reconnect to.
             RoomResponse room = null;

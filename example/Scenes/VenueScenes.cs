@@ -2,6 +2,8 @@
 // shop, club house, penthouse, train station, airport) and the "Daily Bonus" scene that the global
 // UI loads on top of the city. Each venue has its way back to the city ("City Exit", an
 // EnterLocation to Location.City) and what its own scripts use; the airport holds the flight map.
+// The venues built here also have a camera fitted to the screen (FOVSwitcher) and a slide-in menu
+// ("Venue Menu Button"); the train station has its train and the airport its route lights.
 using Com.SelteTro.Loaded8s;
 using Com.SelteTro.Loaded8s.Map;
 using Com.SelteTro.Loaded8s.Store;
@@ -12,20 +14,26 @@ namespace Example.Scenes
 {
     public static class VenueScenes
     {
-        public static void BananaCabana() { Venue("Banana Cabana"); }
-        public static void The8() { Venue("The 8"); }
-        public static void WinWin() { Venue("Win Win Win"); }
-        public static void The8Princeton() { Venue("The 8 Princeton"); }
-        public static void DicePalace() { Venue("Dice Palace"); }
-        public static void Legacy() { Venue("Legacy Bar"); }
-        public static void Mustang() { Venue("Mustang Bar"); }
-        public static void Montgomery() { Venue("Montgomery Bar"); }
-        public static void Apartment() { Venue("Apartment"); }
-        public static void TrainStation() { Venue("Train Station"); }
+        public static void BananaCabana() { Room("Banana Cabana"); }
+        public static void The8() { Room("The 8"); }
+        public static void WinWin() { Room("Win Win Win"); }
+        public static void The8Princeton() { Room("The 8 Princeton"); }
+        public static void DicePalace() { Room("Dice Palace"); }
+        public static void Legacy() { Room("Legacy Bar"); }
+        public static void Mustang() { Room("Mustang Bar"); }
+        public static void Montgomery() { Room("Montgomery Bar"); }
+        public static void Apartment() { Room("Apartment"); }
+        public static void TrainStation()
+        {
+            Room("Train Station");
+            GameObject train = Example.Build.Object("Train");
+            train.transform.position = new Vector3(-120f, 0f, 0f);
+            Example.Build.Add<TrainMover>(train, t => { t.midPoint = new Vector3(); t.endPoint = new Vector3(120f, 0f, 0f); t.smoothTime = 1f; });
+        }
 
         public static void Shop()
         {
-            Transform shop = Venue("Shaigeri Market");
+            Transform shop = Room("Shaigeri Market");
             OpenStoreButton counter = Example.Build.Add<OpenStoreButton>(Example.Build.Button("Shop Counter", shop, "Shop").gameObject);
             counter.GetComponent<Button>().onClick.AddPersistentListener(counter.OpenStore);
         }
@@ -34,7 +42,7 @@ namespace Example.Scenes
         /// City), the plane, and the map's title.</summary>
         public static void Airport()
         {
-            Transform airport = Venue("Airport");
+            Transform airport = Room("Airport");
             GameObject mapObject = Example.Build.UI("Flight Map", airport);
             SlidingUIElement map = Example.Build.Add<SlidingUIElement>(mapObject, s => {
                 s.hideDirection = RectTransformExtensions.Direction.BOTTOM;
@@ -59,6 +67,14 @@ namespace Example.Scenes
             PlaneAnimator animator = Example.Build.Add<PlaneAnimator>(plane);
             plane.SetActive(false);
 
+            // The lights of the route between the cities, lit one after another.
+            GameObject route = Example.Build.UI("Route", mapObject.transform);
+            Example.Build.Add<ConnectionAnimation>(route, c => {
+                c.time = 0.25f;
+                c.squares = new GameObject[4];
+                for (int i = 0; i < 4; i++) c.squares[i] = Example.Build.UI<Image>("Route Light " + (i + 1), route.transform).gameObject;
+            });
+
             Example.Build.Add<AirportMapController>(mapObject, m => {
                 m.map = map;
                 m.plane = animator;
@@ -74,11 +90,44 @@ namespace Example.Scenes
             Example.Build.Button("Daily Bonus OK", canvas.transform, "OK").onClick.AddPersistentListener(() => canvas.gameObject.SetActive(false));
         }
 
+        /// <summary>A venue of this file: with its camera fitted to the screen and its menu, which
+        /// slides in over a backdrop that closes it and holds the way to the settings.</summary>
+        static Transform Room(string title)
+        {
+            UnityEngine.Camera camera;
+            Transform canvas = Venue(title, out camera);
+            camera.orthographic = true;
+            Example.Build.Add<FOVSwitcher>(camera.gameObject, f => f.baseValue = 10f);
+
+            DisappearingUIElement backdrop = Example.Build.Panel("Venue Menu Backdrop", canvas);
+            Example.Build.Add<Image>(backdrop.gameObject);
+            GameObject panel = Example.Build.UI("Venue Menu", canvas);
+            SlidingUIElement slider = Example.Build.Add<SlidingUIElement>(panel, s => {
+                s.hideOnStart = true;
+                s.hideDirection = RectTransformExtensions.Direction.LEFT;
+                s.origPos = new Vector2();
+            });
+            InGameMenu menu = Example.Build.Add<InGameMenu>(panel, m => { m.obfuscator = backdrop; m.mySlider = slider; });
+            Example.Build.Button("Venue Menu Settings", panel.transform, "Settings").onClick.AddPersistentListener(() => {
+                menu.GetOut();
+                GameController.Instance.settingsController.Open();
+            });
+            Example.Build.Button("Venue Menu Button", canvas, "Menu").onClick.AddPersistentListener(menu.ComeIn);
+            Example.Build.Add<Button>(backdrop.gameObject).onClick.AddPersistentListener(menu.ObfuscatorClicked);
+            return canvas;
+        }
+
         /// <summary>A venue: camera, canvas with its title and the way back to the city. Returns the
         /// canvas, for what else the venue holds.</summary>
         public static Transform Venue(string title)
         {
-            CityScenes.Camera();
+            UnityEngine.Camera camera;
+            return Venue(title, out camera);
+        }
+
+        static Transform Venue(string title, out UnityEngine.Camera camera)
+        {
+            camera = CityScenes.Camera();
             Canvas canvas = Example.Build.Canvas(title + " Canvas");
             Example.Build.Label("Venue Title", canvas.transform, title);
             Image exit = Example.Build.UI<Image>("City Exit", canvas.transform);

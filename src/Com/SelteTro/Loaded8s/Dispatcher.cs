@@ -38,11 +38,6 @@ namespace Com.SelteTro.Loaded8s
 
         void OnEnable()
         {
-            if (textBox != null)
-            {
-                fader = textBox.GetComponent<DisappearingUIElement>();
-            }
-
             // Starts five frames later, giving other components a chance to set up first.
             StartCoroutine(VCo.WaitForFrames(5, () =>
             {
@@ -52,6 +47,11 @@ namespace Com.SelteTro.Loaded8s
 
         public void StartDispatching()
         {
+            if (textBox != null)
+            {
+                fader = textBox.GetComponent<DisappearingUIElement>();
+            }
+
             currentEvent = -1;
             DoNextEvent();
         }
