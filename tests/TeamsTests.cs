@@ -169,11 +169,18 @@ public class TeamsTests
             {
                 object data = typeof(StandInServer).GetField("data", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game.server);
                 FieldInfo bots = data.GetType().GetField("bots");
-                string[] expected = fromServer ? ((string[][])bots.GetValue(data)).Select(b => b[0]).ToArray()
+                var accounts = (System.Collections.IEnumerable)data.GetType().GetField("accounts").GetValue(data);
+                string[] expected = fromServer ? ((string[][])bots.GetValue(data)).Select(b => b[0])
+                    .Concat(accounts.Cast<object>().Select(a => (string)a.GetType().GetField("displayName").GetValue(a))).ToArray()
                     : Resources.Load<TextAsset>("BotNames").text.Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
                 LogIn(game, "level", 15, "teamId", 1);
                 WaitForScene(game, "Casino_NY_the_eight");
-                if (!fromServer) bots.SetValue(data, new string[0][]);
+                if (!fromServer)
+                {
+                    bots.SetValue(data, new string[0][]);
+                    var list = (System.Collections.IList)accounts;
+                    while (list.Count > 1) list.RemoveAt(0);
+                }
                 Toolbox.scene.GoToLocation(Location.ClubHouse);
                 WaitForScene(game, "Club Lobby 001");
                 game.RunUntil(() => Bubbles().Length == 2, what: "the name tags");

@@ -125,6 +125,23 @@ namespace Loaded8sServer {
 			AddCity("Miami", "Miami", "MI", 3, "Winwin", "NewYork:300,LosAngeles:500", "");
 			AddCity("LosAngeles", "Los Angeles", "LA", 5, "DicePalace", "NewYork:600,Miami:500,SanJose:250", "");
 			AddCity("SanJose", "San Jose", "SJ", 8, "The8", "LosAngeles:250,NewYork:700", "");
+
+			// Two players who have played before (password "secret1"), for trying the game past its
+			// tutorial: one in the city, one at the level where the club house calls.
+			Seed("player", "Pat", 5, 0, 5000);
+			Seed("veteran", "Vic", 15, 30, 20000);
+		}
+
+		private void Seed(string userName, string displayName, int level, int juicePoints, int yonies) {
+			Account a = NewAccount(displayName);
+			a.userName = userName;
+			a.password = "secret1";
+			a.email = userName + "@loaded8s.example";
+			a.level = level;
+			a.juicePoints = juicePoints;
+			a.yonies = yonies;
+			a.tutorial = false;
+			a.subTutorial["game"] = false;
 		}
 
 		private void AddItems(int type, params string[] idCosts) {

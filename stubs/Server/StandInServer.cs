@@ -22,6 +22,28 @@ namespace Loaded8sServer {
 		/// <summary>While set, every HTTP request is refused (503), as when the network is down.</summary>
 		public bool Offline { get; set; }
 
+		/// <summary>Multiplies the table server's waits (1: as the real one; less makes a match quicker).</summary>
+		public double TablePace {
+			get { return tables.pace; }
+			set { tables.pace = value; }
+		}
+
+		/// <summary>While set, the table server closes its connections and every new one at once.</summary>
+		public bool TableOffline {
+			get { return tables.offline; }
+			set {
+				tables.offline = value;
+				if(value) {
+					tables.Drop();
+				}
+			}
+		}
+
+		/// <summary>Closes the table server's connections once, as when the network drops for a moment.</summary>
+		public void DropTableConnections() {
+			tables.Drop();
+		}
+
 		public StandInServer() {
 		}
 

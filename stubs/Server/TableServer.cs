@@ -97,6 +97,10 @@ namespace Loaded8sServer {
 		private readonly Dictionary<string, Ticket> tickets = new Dictionary<string, Ticket>();
 		private readonly List<Table> tables = new List<Table>();
 		private volatile bool running = true;
+		/// <summary>The table's waits (bot moves, pauses, the rematch time) are multiplied by this.</summary>
+		public double pace = 1;
+		/// <summary>While set, every table connection is closed at once, as when the network is down.</summary>
+		public volatile bool offline;
 
 		public int Port { get; private set; }
 
@@ -112,6 +116,11 @@ namespace Loaded8sServer {
 		public void Stop() {
 			running = false;
 			listener.Stop();
+			Drop();
+		}
+
+		/// <summary>Closes every table connection; the seats wait for a reconnect.</summary>
+		public void Drop() {
 			lock(data.sync) {
 				foreach(Seat s in tables.SelectMany(t => t.seats).Where(s => s != null && s.conn != null)) {
 					s.conn.socket.Close();
@@ -138,6 +147,10 @@ namespace Loaded8sServer {
 			while(running) {
 				try {
 					Socket socket = listener.AcceptSocket();
+					if(offline) {
+						socket.Close();
+						continue;
+					}
 					new Thread(() => Read(new Conn { socket = socket })) { IsBackground = true }.Start();
 				}
 				catch(Exception) {
@@ -190,7 +203,7 @@ namespace Loaded8sServer {
 					DateTime now = DateTime.UtcNow;
 					foreach(Table t in tables.ToList()) {
 						if(t.state == "playing") {
-							Seat lost = t.seats.FirstOrDefault(s => s != null && !s.IsBot && s.conn == null && (now - s.lostAt).TotalSeconds > LostWait);
+							Seat lost = t.seats.FirstOrDefault(s => s != null && !s.IsBot && s.conn == null && (now - s.lostAt).TotalSeconds > LostWait * pace);
 							if(lost != null) {
 								Forfeit(lost);
 								continue;
@@ -212,9 +225,9 @@ namespace Loaded8sServer {
 			}
 		}
 
-		private static void Schedule(Table t, double seconds, bool waitForAcks, Action action) {
+		private void Schedule(Table t, double seconds, bool waitForAcks, Action action) {
 			t.pending = action;
-			t.pendingAt = DateTime.UtcNow.AddSeconds(seconds);
+			t.pendingAt = DateTime.UtcNow.AddSeconds(seconds * pace);
 			t.pendingAcks = waitForAcks;
 		}
 

@@ -100,7 +100,7 @@ namespace Com.SelteTro.Loaded8s.GameTable
             if (topCard != null)
             {
                 FlippingUIElement uiElement = pile.top.flipper;
-                uiElement.ChangeRevealAndAnimate(!topCard.revealed);
+                topCard.revealed = !topCard.revealed;
             }
         }
 

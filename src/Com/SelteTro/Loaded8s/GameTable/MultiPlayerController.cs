@@ -316,6 +316,7 @@ namespace Com.SelteTro.Loaded8s.GameTable
 
                 //subscribe when card is placed down
                 table.onPlayerCardPlaced += PlayerCardPlaced;
+                table.onHandCardFlipped += PlayerFlippedCard;
             }
             else//Not my turn, turn off card interactions
             {
