@@ -115,6 +115,7 @@ public class GameSceneTests
     {
         using (var game = new GameSession())
         {
+            game.server.TablePace = 0.05;
             Example.Scenes.GameScene.OpenFromHost("match");
             EndGameScreen end = null;
             while (true)
