@@ -96,6 +96,16 @@ namespace Example
             pending.Enqueue(() => PointerInput.Release(to));
         }
 
+        /// <summary>A faded-out group, or a UI object slid off the screen, is not seen.</summary>
+        static bool Hidden(Transform t)
+        {
+            CanvasGroup group = t.GetComponent<CanvasGroup>();
+            if (group != null && group.enabled && group.alpha == 0f) return true;
+            if (!(t is RectTransform) || t.GetComponentInParent<Canvas>() == null) return false;
+            Vector2 at = PointerInput.ScreenPoint(t.gameObject);
+            return at.x < 0f || at.y < 0f || at.x > UnityEngine.Screen.width || at.y > UnityEngine.Screen.height;
+        }
+
         /// <summary>The active objects and their texts, indented by depth.</summary>
         public static string Screen()
         {
@@ -107,7 +117,7 @@ namespace Example
 
         static void List(Transform t, int depth, List<string> lines)
         {
-            if (!t.gameObject.activeInHierarchy) return;
+            if (!t.gameObject.activeInHierarchy || Hidden(t)) return;
             string line = new string(' ', depth * 2) + t.name;
             Text text = t.GetComponent<Text>();
             if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) line += ": \"" + text.text.Replace("\n", "\\n") + "\"";
