@@ -13,13 +13,6 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledTime { get { return time; } }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float fixedDeltaTime { get { return deltaTime; } }
-        public static float timeScale = 1f;
-        public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup { get { return (float)Engine.clock.Elapsed.TotalSeconds; } }
-        public static float timeSinceLevelLoad { get { return time - Engine.levelLoadTime; } }
     }
 
     public class YieldInstruction { }
@@ -31,37 +24,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -77,9 +39,6 @@ namespace UnityEngine
     /// <summary>The host's handle on the player loop.</summary>
     public static class Engine
     {
-        internal static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-        internal static float levelLoadTime;
-
         static readonly List<MonoBehaviour> live = new List<MonoBehaviour>();
         static readonly HashSet<MonoBehaviour> awoken = new HashSet<MonoBehaviour>();
         static readonly HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
@@ -99,7 +58,6 @@ namespace UnityEngine
             public MonoBehaviour target;
             public string method;
             public float at;
-            public float repeat;
         }
 
         /// <summary>Seconds a frame lasts: one over the target frame rate (30 when unset).</summary>
@@ -111,8 +69,7 @@ namespace UnityEngine
         /// <summary>Runs one frame of the player loop.</summary>
         public static void Step()
         {
-            Time.frameCount++;
-            Time.deltaTime = FrameTime * Time.timeScale;
+            Time.deltaTime = FrameTime;
             Time.time += Time.deltaTime;
 
             SceneManager.ProcessPendingLoads();
@@ -131,9 +88,8 @@ namespace UnityEngine
             {
                 if (e.at > Time.time || !invokes.Contains(e)) continue;
                 if (e.target.destroyed) { invokes.Remove(e); continue; }
-                if (e.repeat >= 0f) e.at += Math.Max(e.repeat, 0.0001f);
-                else invokes.Remove(e);
-                if (e.target.isActiveAndEnabled || e.repeat < 0f) Call(e.target, e.method, null);
+                invokes.Remove(e);
+                Call(e.target, e.method, null);
             }
 
             foreach (Coroutine co in routines.ToArray())
@@ -274,7 +230,7 @@ namespace UnityEngine
                 if (b.isActiveAndEnabled) Call(b, "OnDisable", null);
                 Call(b, "OnDestroy", null);
                 StopAllCoroutines(b);
-                CancelInvoke(b, null);
+                invokes.RemoveAll(e => ReferenceEquals(e.target, b));
                 awoken.Remove(b);
                 started.Remove(b);
                 live.Remove(b);
@@ -298,7 +254,6 @@ namespace UnityEngine
             object w = co.waitingOn;
             if (w == null) return Time.time >= co.resumeAt;
             if (w is Coroutine) return ((Coroutine)w).done;
-            if (w is CustomYieldInstruction) return !((CustomYieldInstruction)w).keepWaiting;
             PropertyInfo isDone = w.GetType().GetProperty("isDone");
             if (isDone != null) return (bool)isDone.GetValue(w, null);
             return true;
@@ -331,7 +286,7 @@ namespace UnityEngine
                 object y = top.Current;
                 if (y is WaitForSeconds) { co.resumeAt = Time.time + ((WaitForSeconds)y).seconds; return; }
                 if (y is WaitForEndOfFrame) { co.endOfFrame = true; return; }
-                if (y is CustomYieldInstruction || y is Coroutine) { co.waitingOn = y; return; }
+                if (y is Coroutine) { co.waitingOn = y; return; }
                 if (y is IEnumerator) { co.stack.Push((IEnumerator)y); continue; }
                 if (y != null && y.GetType().GetProperty("isDone") != null) { co.waitingOn = y; return; }
                 co.resumeAt = Time.time + 0.00001f;
@@ -352,19 +307,9 @@ namespace UnityEngine
                 if (ReferenceEquals(c.owner, owner)) c.done = true;
         }
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float time)
         {
-            invokes.Add(new InvokeEntry { target = target, method = method, at = Time.time + time, repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour target, string method)
-        {
-            invokes.RemoveAll(e => ReferenceEquals(e.target, target) && (method == null || e.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invokes.Any(e => ReferenceEquals(e.target, target) && e.method == method);
+            invokes.Add(new InvokeEntry { target = target, method = method, at = Time.time + time });
         }
 
         /// <summary>Destroys every object and forgets all state: a new start of the player (tests).</summary>
@@ -380,8 +325,6 @@ namespace UnityEngine
             errors.Clear();
             SceneManager.Clear();
             Time.time = 0f;
-            Time.frameCount = 0;
-            levelLoadTime = 0f;
         }
     }
 }

@@ -64,7 +64,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static void UnloadUnusedAssets() { }
     }
 }

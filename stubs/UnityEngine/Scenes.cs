@@ -11,9 +11,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation = true;
-        public int priority;
     }
 }
 
@@ -28,23 +25,14 @@ namespace UnityEngine.SceneManagement
 
         internal Scene(int handle) { this.handle = handle; }
 
-        internal int Handle { get { return handle; } }
         public int buildIndex { get { return SceneManager.BuildIndexOf(handle); } }
         public string name { get { int i = buildIndex; return i < 0 ? (handle == DontDestroyHandle ? "DontDestroyOnLoad" : "") : SceneManager.NameAt(i); } }
-        public string path { get { int i = buildIndex; return i < 0 ? "" : SceneUtility.GetScenePathByBuildIndex(i); } }
-        public bool isLoaded { get { return handle != 0; } }
-        public bool IsValid() { return handle != 0; }
 
         public GameObject[] GetRootGameObjects()
         {
             int h = handle;
             return GameObject.Roots.Where(g => !g.destroyed && g.sceneHandle == h).ToArray();
         }
-
-        public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
-        public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
-        public override bool Equals(object o) { return o is Scene && ((Scene)o).handle == handle; }
-        public override int GetHashCode() { return handle; }
     }
 
     public static class SceneUtility
@@ -143,7 +131,6 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single)
             {
                 activeHandle = handle;
-                Engine.levelLoadTime = Time.time;
             }
             handleForNewObjects = handle;
             building = true;
