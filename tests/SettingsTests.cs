@@ -39,6 +39,15 @@ public class SettingsTests
         game.RunUntil(() => Shown("Settings Main"), what: "the settings");
     }
 
+    /// <summary>A returning player signs in from the login panel and lands in The 8.</summary>
+    static void SignInToTheEight(GameSession game)
+    {
+        game.host.Run("type Username veteran");
+        game.host.Run("type Password secret1");
+        game.Click("Login Button");
+        game.RunUntil(() => Toolbox.scene.currentLocation.location == Location.The8, what: "The 8");
+    }
+
     static string CaptureLog(Action run)
     {
         TextWriter console = Console.Out;
@@ -139,6 +148,7 @@ public class SettingsTests
             Assert.Single(UnityEngine.Object.FindObjectsOfType<GameController>());
             Assert.NotNull(Toolbox.message);
             Assert.NotNull(SettingsController.instance);
+            SignInToTheEight(game);
         }
     }
 
@@ -155,6 +165,7 @@ public class SettingsTests
             ClickWhenReady(game, "Try Again Button");
             game.RunUntil(() => Toolbox.game != null && Toolbox.game != first && LoginShown(), what: "the login after the reset");
             Assert.True(Toolbox.game.initDataRetreived);
+            SignInToTheEight(game);
         }
     }
 

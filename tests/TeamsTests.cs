@@ -23,13 +23,13 @@ public class TeamsTests
     {
         using (var game = new GameSession())
         {
-            object me = LogIn(game, "level", 15);
+            object me = LogIn(game, "level", 15, "juicePoints", 25);
             WaitForScene(game, "Casino_NY_the_eight");
             game.Click("City Exit");
             WaitForScene(game, "Club Lobby 001");
             Message(game, "25jp");
             Answer(game, "Ambiguous Button");
-            Assert.Equal(25, Get(me, "juicePoints"));
+            Assert.Equal(50, Get(me, "juicePoints"));
 
             // The middle tile is the second team by points; dragging the first onto it brings it in.
             // The first team is in the middle; dragging the second onto it brings that one in.
@@ -46,11 +46,28 @@ public class TeamsTests
             Answer(game, "Positive Button");
             game.RunUntil(() => Text("Message Text") == LanguageManager.Instance.GetTextValue("join-team-succeed") + " " + TeamGlobalController.Instance.GetTeamData(2).name, what: "the welcome");
             Assert.Equal(2, Get(me, "teamId"));
-            Assert.Equal(0, Get(me, "juicePoints"));
+            Assert.Equal(25, Get(me, "juicePoints"));
             Answer(game, "Ambiguous Button");
             game.RunUntil(() => Text("Member Name") == "Tester", what: "the top members");
             Assert.Equal("#1", Text("Member Index"));
             Assert.Equal("2", Text("Detailed Team Rank"));
+
+            // A second change in the same visit: the carousel opens at the player's team (the
+            // second); dragging the third tile onto the first brings in the fourth.
+            game.Click("Choose Team Button");
+            game.RunUntil(() => Text("Team Rank Text") == "Rank\n2", what: "the chooser");
+            game.Run(15);
+            game.host.Run("drag Wolves Sharks");
+            game.RunUntil(() => Text("Team Rank Text") == "Rank\n4", what: "the fourth team's rank");
+            game.Run(15);
+            game.Click("Join Team Button");
+            Message(game, "join-team");
+            Answer(game, "Positive Button");
+            game.RunUntil(() => Text("Message Text") == LanguageManager.Instance.GetTextValue("join-team-succeed") + " " + TeamGlobalController.Instance.GetTeamData(4).name, what: "the second welcome");
+            Assert.Equal(4, Get(me, "teamId"));
+            Answer(game, "Ambiguous Button");
+            game.RunUntil(() => GameSession.Find("Choose Team") == null, what: "the new team's details");
+            Assert.Equal("4", Text("Detailed Team Rank"));
 
             game.Click("League Tab");
             game.Run(2);

@@ -208,7 +208,11 @@ namespace UnityEngine
                 foreach (Transform t in go.transform.SelfAndDescendants().Reverse().ToArray())
                     foreach (Component c in t.gameObject.components.ToArray()) DestroyComponent(c);
                 foreach (Transform t in go.transform.SelfAndDescendants().ToArray()) t.gameObject.destroyed = true;
-                if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
+                if (go.transform.parent != null)
+                {
+                    go.transform.parent.children.Remove(go.transform);
+                    go.transform.parent.gameObject.SendMessage("OnTransformChildrenChanged");
+                }
                 else GameObject.Roots.Remove(go);
                 return;
             }

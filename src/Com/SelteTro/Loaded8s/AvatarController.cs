@@ -41,6 +41,11 @@ namespace Com.SelteTro.Loaded8s
             }
         }
 
+        private void Start()
+        {
+            if (Instance == this) Toolbox.game.DoOnGameReset(() => { Instance = null; });
+        }
+
         private void OnDestroy()
         {
             if (Instance == this)

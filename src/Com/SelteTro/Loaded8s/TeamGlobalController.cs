@@ -36,6 +36,11 @@ namespace Com.SelteTro.Loaded8s
             Instance = this;
         }
 
+        private void Start()
+        {
+            if (Instance == this) Toolbox.game.DoOnGameReset(() => { Instance = null; });
+        }
+
         private void OnDestroy()
         {
             if (Instance == this)
