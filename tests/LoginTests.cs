@@ -80,29 +80,21 @@ public class LoginTests
     }
 
     [Fact]
-    public void AGuestGoesThroughTheTutorialStoreToThePracticeTableAndAfterTheTutorialToTheEight()
+    public void AGuestStartsPastTheTutorialInTheEightWhereTheClubHouseAsksThemToLogIn()
     {
         using (GameSession game = Start())
         {
             game.Click("Guest Button");
-            StoreController tutorialStore = ((GlobalStore)Toolbox.store).GetStore(5);
-            game.RunUntil(() => tutorialStore.onSelectOnce != null, what: "the tutorial store");
+            game.RunUntil(() => Toolbox.scene.currentLocation.location == Location.The8 && !Toolbox.loading.isLoading, what: "the eight");
             Assert.Equal(PersistentData.LoginType.GUEST, Toolbox.game.persistentData.loginType);
-
-            tutorialStore.onSelectOnce(); // as the store does when the tutorial purchase is made
-            game.RunUntil(() => Toolbox.scene.currentLocation.location == Location.GameTable, what: "the table");
-            GameLocation location; int cost; string ip; int port; string token;
-            Toolbox.game.GetTableNetworkData(out location, out cost, out ip, out port, out token);
-            Assert.Equal(GameLocation.Practice, location);
-            Assert.Equal(0, cost);
-
-            bool told = false;
-            Toolbox.network.InformTutorialEnd("game", res => told = res.error == ErrorType.ALL_FINE);
-            game.RunUntil(() => told, what: "the tutorial's end");
-            Restart(game);
-            game.Click("Guest Button");
-            game.RunUntil(() => Toolbox.scene.currentLocation.location == Location.The8, what: "the eight");
             Assert.False(Toolbox.game.playerData.tutorial);
+
+            game.Click("City Exit");
+            game.RunUntil(() => CityController.instance != null && CityController.instance.cityLocations.activeSelf, what: "the city");
+            game.Click("ClubHouse");
+            game.RunUntil(() => Message() == LanguageManager.Instance.GetTextValue("guest-team"), what: "guest-team");
+            game.Click("Positive Button"); // "back-to-login"
+            game.RunUntil(LoginShown, what: "the login panel");
         }
     }
 

@@ -1,9 +1,11 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Com.SelteTro.Loaded8s;
@@ -25,25 +27,29 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class OnlineMatchTests
 {
-    /// <summary>A guest logged in through the login screen, then sent to a table as a venue does.</summary>
-    static GameSession AtTable(GameLocation location, int cost)
+    /// <summary>A guest logged in through the login screen, at the table of The 8.</summary>
+    static GameSession AtTable()
     {
         GameSession game = Guest();
-        Toolbox.game.GoToTable(location, cost);
+        game.Click("Table Button");
         WaitForTable(game);
         return game;
     }
 
+    /// <summary>A guest logged in through the login screen, in The 8.</summary>
     static GameSession Guest()
     {
         var game = new GameSession();
         game.server.TablePace = 0.05;
         game.RunUntil(() => LoginController.instance != null && LoginController.instance.mainPanel.group.alpha == 1f, what: "the login panel");
         game.Click("Guest Button");
-        Message(game, "guest-store");
-        game.Click("Negative Button");
-        Toolbox.store.CloseStore();
+        InVenue(game);
         return game;
+    }
+
+    static void InVenue(GameSession game)
+    {
+        game.RunUntil(() => GameSession.Find("Table Button") != null && !Toolbox.loading.isLoading, what: "the venue's table");
     }
 
     static void WaitForTable(GameSession game)
@@ -98,7 +104,7 @@ public class OnlineMatchTests
     [Fact]
     public void AMatchIsJoinedPlayedCardByCardScoredAndRewarded()
     {
-        using (GameSession game = AtTable(GameLocation.Casino, 100))
+        using (GameSession game = AtTable())
         {
             GameLocation location; int cost, port; string ip, token;
             Toolbox.game.GetTableNetworkData(out location, out cost, out ip, out port, out token);
@@ -171,6 +177,73 @@ public class OnlineMatchTests
         }
     }
 
+    /// <summary>A field of the player's account on the server stand-in.</summary>
+    static int OnServer(GameSession game, string userName, string field)
+    {
+        object data = typeof(Loaded8sServer.StandInServer).GetField("data", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game.server);
+        object account = ((IEnumerable)data.GetType().GetField("accounts").GetValue(data)).Cast<object>()
+            .First(a => (string)a.GetType().GetField("userName").GetValue(a) == userName);
+        object value = account.GetType().GetField(field).GetValue(account);
+        return value is bool ? ((bool)value ? 1 : 0) : (int)value;
+    }
+
+    static string Shown(string name) { return GameSession.Find(name).GetComponent<Text>().text; }
+
+    [Fact]
+    public void AReturningPlayerPlaysAtTheVenuesTablesAndTheMatchThatReachesALevelShowsThePopup()
+    {
+        using (var game = new GameSession())
+        {
+            game.server.TablePace = 0.05;
+            game.RunUntil(() => LoginController.instance != null && LoginController.instance.mainPanel.group.alpha == 1f, what: "the login panel");
+            game.host.Run("type Username player");
+            game.host.Run("type Password secret1");
+            game.Click("Login Button");
+            InVenue(game);
+
+            // "player" is a won match short of level 6 (four lost ones do it too); the match that
+            // reaches it brings the popup, which clears the server's flag.
+            for (int i = 0; ; i++)
+            {
+                Assert.True(i < 4);
+                int yonies = OnServer(game, "player", "yonies");
+                game.Click("Table Button");
+                WaitForTable(game);
+                PlayToEnd(game);
+                EndGameData data = Object.FindObjectOfType<ClientServerProtocol>().lastEndGameData;
+                game.RunUntil(() => Toolbox.game.playerData.myYonies == yonies - 100 + data.yonis.amount, what: "the rewards");
+                if (Toolbox.game.playerData.level > 5) break;
+                game.Click("End Exit Button");
+                InVenue(game);
+            }
+            game.RunUntil(() => GameSession.Find("Level Up Popup Panel") != null && GameSession.Find("Level Up Popup Panel").GetComponent<CanvasGroup>().alpha == 1f, what: "the level-up popup");
+            Assert.Equal("6", Shown("Level Up Popup Level"));
+            game.RunUntil(() => OnServer(game, "player", "levelUp") == 0, what: "ResetLevelUp");
+            game.Click("End Exit Button");
+            InVenue(game);
+
+            // In the city the global UI shows the server's values.
+            game.Click("City Exit");
+            game.RunUntil(() => GameSession.Find("Profile Block") != null && GameSession.Find("Profile Block").GetComponent<CanvasGroup>().alpha == 1f, what: "the city's HUD");
+            Assert.Equal(OnServer(game, "player", "yonies").ToString(), Shown("Yonies"));
+            Assert.Equal("6", Shown("Level"));
+            Assert.Equal(OnServer(game, "player", "experience") + "/" + Toolbox.game.GetMaxExp(6), Shown("Experience Text"));
+
+            // The Legacy bar's table has its own kind and cost.
+            game.Click("Legacy");
+            InVenue(game);
+            int before = OnServer(game, "player", "yonies");
+            game.Click("Table Button");
+            WaitForTable(game);
+            GameLocation location; int cost, port; string ip, token;
+            Toolbox.game.GetTableNetworkData(out location, out cost, out ip, out port, out token);
+            Assert.Equal(new object[] { GameLocation.Legacy, 250 }, new object[] { location, cost });
+            PlayToEnd(game);
+            EndGameData last = Object.FindObjectOfType<ClientServerProtocol>().lastEndGameData;
+            Assert.Equal(before - 250 + last.yonis.amount, OnServer(game, "player", "yonies"));
+        }
+    }
+
     static void BackAtLastLocation(GameSession game)
     {
         game.RunUntil(() => Toolbox.scene.currentLocation.location == Toolbox.game.playerData.currentLocation && GameSession.Find("Multi Player") == null, what: "the last location");
@@ -179,7 +252,7 @@ public class OnlineMatchTests
     [Fact]
     public void ARematchDealsANewGameAndLeavingDuringPlayForfeitsAfterTheQuestion()
     {
-        using (GameSession game = AtTable(GameLocation.Casino, 100))
+        using (GameSession game = AtTable())
         {
             PlayToEnd(game);
             game.Click("Rematch Button");
@@ -205,7 +278,7 @@ public class OnlineMatchTests
     [Fact]
     public void WithoutARematchTheGameIsOverANewGameIsOfferedAndLeavingAfterAMatchAsksNothing()
     {
-        using (GameSession game = AtTable(GameLocation.Casino, 100))
+        using (GameSession game = AtTable())
         {
             PlayToEnd(game);
             Assert.NotNull(GameSession.Find("Rematch Button"));
@@ -236,7 +309,7 @@ public class OnlineMatchTests
     [Fact]
     public void ADroppedConnectionReconnectsWithTheGameTokenAndWhenItCannotTheDialogsTakeThePlayerBack()
     {
-        using (GameSession game = AtTable(GameLocation.Casino, 100))
+        using (GameSession game = AtTable())
         {
             Card card = MyCard(game);
             game.server.DropTableConnections();
@@ -253,7 +326,7 @@ public class OnlineMatchTests
             BackAtLastLocation(game);
 
             // A table server that cannot be reached: the reconnects give up.
-            Toolbox.game.GoToTable(GameLocation.Casino, 100);
+            game.Click("Table Button");
             WaitForTable(game);
             MyCard(game);
             game.server.TableOffline = true;
@@ -310,7 +383,7 @@ public class OnlineMatchTests
     [Fact]
     public void TheTablesSoundMenuTogglesMusicAndSound()
     {
-        using (GameSession game = AtTable(GameLocation.Casino, 100))
+        using (GameSession game = AtTable())
         {
             game.Click("Sound Menu Button");
             game.Click("Music On Button");
@@ -333,7 +406,7 @@ public class OnlineMatchTests
         using (GameSession game = Guest())
         {
             game.server.TablePace = 1; // the server waits for a second player before it seats the bot
-            Toolbox.game.GoToTable(GameLocation.Casino, 100);
+            game.Click("Table Button");
             using (var rival = new Rival(game.server))
             {
                 WaitForTable(game);

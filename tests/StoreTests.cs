@@ -90,12 +90,18 @@ public class StoreTests
         {
             game.RunUntil(() => LoginController.instance != null && LoginController.instance.mainPanel.group.alpha == 1f, what: "the login panel");
             game.Click("Guest Button");
+            Shown(game, "City Exit");
+            game.Click("City Exit");
+            Shown(game, "Shop Button");
+            game.Click("Shop Button");
             Message(game, "guest-store");
-            Answer(game, "Negative Button");
-            Assert.Null(GameSession.Find("Starter Store"));
-            Toolbox.store.OpenGlobal();
-            Message(game, "guest-store");
+            Answer(game, "Negative Button"); // "stay-as-guest"
             Assert.Null(GameSession.Find("Global Store"));
+            game.Click("ShayGary");
+            Shown(game, "Shop Counter");
+            game.Click("Shop Counter");
+            Message(game, "guest-store");
+            Assert.Equal(0f, GameSession.Find("Store Main").GetComponent<CanvasGroup>().alpha);
         }
     }
 

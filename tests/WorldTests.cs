@@ -124,14 +124,24 @@ public class WorldTests
     }
 
     [Fact]
-    public void ALevelUpIsShownInTheCityAndClearedOnTheServer()
+    public void ALevelUpIsShownByThePopupAndClearedOnTheServerAndTheCityShowsItOnlyWhileTheFlagIsSet()
     {
         using (var game = new GameSession())
         {
             object me = LogIn(game, "level", 4, "levelUp", true);
             WaitForScene(game, "Casino_NY_the_eight");
+            game.RunUntil(() => GameSession.Find("Level Up Popup Panel") != null && GameSession.Find("Level Up Popup Panel").GetComponent<CanvasGroup>().alpha == 1f, what: "the level-up popup");
+            Assert.Equal("4", GameSession.Find("Level Up Popup Level").GetComponent<Text>().text);
+            game.RunUntil(() => !(bool)Get(me, "levelUp") && !Toolbox.game.playerData.levelUp, what: "ResetLevelUp");
             game.Click("City Exit");
             WaitForCity(game, "NY001");
+            Assert.Null(GameSession.Find("Level Up"));
+
+            // A flag still set when the city starts (data just arrived) brings the city's own notice.
+            Set(me, "levelUp", true);
+            Toolbox.game.playerData.levelUp = true;
+            GameController.Instance.uiController.ReturnToCity();
+            game.RunUntil(() => GameSession.Find("Level Up") != null, what: "the city's notice");
             Assert.Equal("4", GameSession.Find("Level Up Text").GetComponent<Text>().text);
             game.RunUntil(() => !(bool)Get(me, "levelUp"), what: "ResetLevelUp");
             Assert.Null(GameSession.Find("Daily Bonus Text"));
@@ -159,7 +169,6 @@ public class WorldTests
             WaitForCity(game, "NY001");
             game.Run(30);
             Assert.Equal("NY001", SceneManager.GetActiveScene().name);
-            Assert.Equal("Guests can't join a team. Log in to play with a team.", ClickForMessage(game, "ClubHouse"));
         }
     }
 

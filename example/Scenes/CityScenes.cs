@@ -39,6 +39,7 @@ namespace Example.Scenes
         public static CityController City(params Location[] venues)
         {
             UnityEngine.Camera camera = Camera();
+            CityController controller = null; // the scene's CityController, made last; the events call it
 
             Canvas canvas = Example.Build.Canvas("City Canvas");
             GameObject city = Example.Build.UI("City", canvas.transform);
@@ -123,8 +124,8 @@ namespace Example.Scenes
                 a.melody1 = Example.Build.Add<AudioSource>(Example.Build.Object("Melody", a.transform));
             });
 
-            // The city dispatcher greets the player; while the city tutorial is pending, its
-            // OnTutorial brings up the button to the fly-by.
+            // The city dispatcher greets the player and turns the global UI on; while the city
+            // tutorial is pending, its OnTutorial brings up the button to the fly-by.
             GameObject cityDispatcher = Example.Build.UI("City Dispatcher", city.transform);
             Button tour = Example.Build.Button("City Tour", canvas.transform, "Take the city tour");
             tour.gameObject.SetActive(false);
@@ -139,21 +140,21 @@ namespace Example.Scenes
                 o.onTutorial.AddPersistentListener(switcher.Switch);
             });
             Dispatcher(cityDispatcher, textBox,
-                Event("TEXT_APPEAR"), Event("INVOKE", call: sounds.PlayMelody), Event("TEXT", "city-welcome"),
+                Event("INVOKE", call: () => controller.ChangeUIStatusON()), Event("TEXT_APPEAR"), Event("INVOKE", call: sounds.PlayMelody), Event("TEXT", "city-welcome"),
                 Event("WAIT", time: 6f), Event("TEXT_DISAPPEAR"));
             cityDispatcher.SetActive(false);
 
-            // The fly-by over the city, with its skip button.
+            // The fly-by over the city, with the global UI off, and its skip button.
             GameObject flyBy = Example.Build.UI("Fly By Dispatcher", city.transform);
             DispatcherSkipButton skip = Example.Build.Add<DispatcherSkipButton>(Example.Build.Button("Skip Fly By", flyBy.transform, "Skip").gameObject);
             skip.dispatcher = flyBy;
             skip.GetComponent<Button>().onClick.AddPersistentListener(skip.SkipFlyBy);
             Dispatcher(flyBy, textBox,
-                Event("TEXT_APPEAR"), Event("INVOKE", call: sounds.PlaySwoosh), Event("TEXT", "flyby-city"), Event("WAIT", time: 5f),
+                Event("INVOKE", call: () => controller.ChangeUIStatusOFF()), Event("TEXT_APPEAR"), Event("INVOKE", call: sounds.PlaySwoosh), Event("TEXT", "flyby-city"), Event("WAIT", time: 5f),
                 Event("TEXT", "flyby-venues"), Event("WAIT", time: 6f), Event("TEXT_DISAPPEAR"), Event("INVOKE", call: skip.SkipFlyBy));
             flyBy.SetActive(false);
 
-            return Example.Build.Add<CityController>(city, c => {
+            return controller = Example.Build.Add<CityController>(city, c => {
                 c.locations = ScriptableObject.CreateInstance<ImageLocationCrossReference>();
                 c.locations.locationArray = icons.ToArray();
                 c.cityLocations = cityLocations;

@@ -1,5 +1,5 @@
 // Builds the "Loading" scene: the game's services, kept alive across later loads, and the global
-// UI they drive (loading cover, message box, profile and quick blocks, settings, store).
+// UI they drive (loading cover, message box, profile and quick blocks, settings, store, level-up popup).
 using System.Collections.Generic;
 using Com.SelteTro.Loaded8s;
 using Com.SelteTro.Loaded8s.Store;
@@ -31,6 +31,7 @@ namespace Example.Scenes
             SettingsController settings = BuildSettings(ui);
             BuildStore(ui, globalUI);
             BuildProfile(ui);
+            BuildLevelUp(ui);
             BuildMessageBox(ui);
 
             Example.Build.Add<LoadingController>(Example.Build.Object("Loading", services.transform), l => l.cover = cover);
@@ -74,6 +75,7 @@ namespace Example.Scenes
                 p.teamPicture = Example.Build.UI<Image>("Team Picture", profileBlock.transform);
                 p.experience = Example.Build.UI<ExperienceSlider>("Experience", profileBlock.transform);
                 p.experience.fill = Example.Build.UI<Image>("Experience Fill", p.experience.transform);
+                p.experience.text = Example.Build.Label("Experience Text", p.experience.transform);
                 p.level = Example.Build.Label("Level", profileBlock.transform);
                 p.yonies = Example.Build.Label("Yonies", profileBlock.transform);
                 p.displayName = Example.Build.Label("Display Name", profileBlock.transform);
@@ -408,6 +410,22 @@ namespace Example.Scenes
                 s.hideOnStart = true;
                 s.hideDirection = RectTransformExtensions.Direction.BOTTOM;
                 s.origPos = new Vector2();
+            });
+        }
+
+        /// <summary>The level-up popup: LevelUpUI, on an object that stays active, shows its panel
+        /// with the new level whenever the player data arrives with the level-up flag set.</summary>
+        static void BuildLevelUp(Transform ui)
+        {
+            GameObject levelUp = Example.Build.UI("Level Up Popup", ui);
+            DisappearingUIElement panel = Example.Build.Panel("Level Up Popup Panel", levelUp.transform);
+            panel.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
+            Example.Build.Label("Level Up Popup Title", panel.transform, "Level up!");
+            Example.Build.Add<LevelUpUI>(levelUp, l => {
+                l.duie = panel;
+                l.scaler = Example.Build.Add<ScalingUIElement>(panel.gameObject);
+                l.levelText = Example.Build.Label("Level Up Popup Level", panel.transform);
+                l.scaleTo = 1f;
             });
         }
 

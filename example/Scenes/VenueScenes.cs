@@ -3,7 +3,8 @@
 // UI loads on top of the city. Each venue has its way back to the city ("City Exit", an
 // EnterLocation to Location.City) and what its own scripts use; the airport holds the flight map.
 // The venues built here also have a camera fitted to the screen (FOVSwitcher) and a slide-in menu
-// ("Venue Menu Button"); the train station has its train and the airport its route lights.
+// ("Venue Menu Button"); the casinos and the Legacy bar have their card table ("Table Button"), the
+// train station its train and the airport its route lights.
 using Com.SelteTro.Loaded8s;
 using Com.SelteTro.Loaded8s.Map;
 using Com.SelteTro.Loaded8s.Store;
@@ -14,12 +15,12 @@ namespace Example.Scenes
 {
     public static class VenueScenes
     {
-        public static void BananaCabana() { Room("Banana Cabana"); }
-        public static void The8() { Room("The 8"); }
-        public static void WinWin() { Room("Win Win Win"); }
-        public static void The8Princeton() { Room("The 8 Princeton"); }
-        public static void DicePalace() { Room("Dice Palace"); }
-        public static void Legacy() { Room("Legacy Bar"); }
+        public static void BananaCabana() { CardTable(Room("Banana Cabana"), GameLocation.Casino, 50); }
+        public static void The8() { CardTable(Room("The 8"), GameLocation.Casino, 100); }
+        public static void WinWin() { CardTable(Room("Win Win Win"), GameLocation.Casino, 200); }
+        public static void The8Princeton() { CardTable(Room("The 8 Princeton"), GameLocation.Casino, 150); }
+        public static void DicePalace() { CardTable(Room("Dice Palace"), GameLocation.Casino, 500); }
+        public static void Legacy() { CardTable(Room("Legacy Bar"), GameLocation.Legacy, 250); }
         public static void Mustang() { Room("Mustang Bar"); }
         public static void Montgomery() { Room("Montgomery Bar"); }
         public static void Apartment() { Room("Apartment"); }
@@ -80,6 +81,13 @@ namespace Example.Scenes
                 m.plane = animator;
                 m.titleText = Example.Build.Label("Map Title", mapObject.transform);
             });
+        }
+
+        /// <summary>The venue's card table: its button takes the player to a table of the venue
+        /// (the table's kind and its cost are the scene's data).</summary>
+        static void CardTable(Transform canvas, GameLocation location, int cost)
+        {
+            Example.Build.Button("Table Button", canvas, "Play for " + cost + " yonies").onClick.AddPersistentListener(() => Toolbox.game.GoToTable(location, cost));
         }
 
         /// <summary>Loaded on top of the city when the daily bonus is received; closed by its button.</summary>

@@ -119,10 +119,11 @@ namespace Loaded8sServer {
 			return profile;
 		}
 
-		private Account SignIn(string key, string displayName) {
+		private Account SignIn(string key, string displayName, bool tutorial = true) {
 			Account a;
 			if(!data.signIns.TryGetValue(key, out a)) {
 				a = data.NewAccount(displayName);
+				a.tutorial = tutorial;
 				data.signIns[key] = a;
 			}
 			return a;
@@ -149,7 +150,8 @@ namespace Loaded8sServer {
 				return Login(a);
 			}
 			case "AuthenticateGuest":
-				return Login(SignIn("guest:" + Field(form, "deviceId"), "Guest" + (data.accounts.Count + 1)));
+				// The client keeps guests out of the store, the tutorial's first step: they start past it.
+				return Login(SignIn("guest:" + Field(form, "deviceId"), "Guest" + (data.accounts.Count + 1), false));
 			case "AuthenticateFacebook":
 				return Login(SignIn("facebook:" + Field(form, "accessToken"), "Player" + (data.accounts.Count + 1)));
 			case "AuthenticateGameCenter":

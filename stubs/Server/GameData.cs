@@ -127,17 +127,18 @@ namespace Loaded8sServer {
 			AddCity("SanJose", "San Jose", "SJ", 8, "The8", "LosAngeles:250,NewYork:700", "");
 
 			// Two players who have played before (password "secret1"), for trying the game past its
-			// tutorial: one in the city, one at the level where the club house calls.
-			Seed("player", "Pat", 5, 0, 5000);
-			Seed("veteran", "Vic", 15, 30, 20000);
+			// tutorial: one a won match short of the next level, one at the level where the club house calls.
+			Seed("player", "Pat", 5, MaxExp(5) - 100, 0, 5000);
+			Seed("veteran", "Vic", 15, 0, 30, 20000);
 		}
 
-		private void Seed(string userName, string displayName, int level, int juicePoints, int yonies) {
+		private void Seed(string userName, string displayName, int level, int experience, int juicePoints, int yonies) {
 			Account a = NewAccount(displayName);
 			a.userName = userName;
 			a.password = "secret1";
 			a.email = userName + "@loaded8s.example";
 			a.level = level;
+			a.experience = experience;
 			a.juicePoints = juicePoints;
 			a.yonies = yonies;
 			a.tutorial = false;
