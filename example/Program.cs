@@ -46,6 +46,8 @@ namespace Example
                     if (left > TimeSpan.Zero) Thread.Sleep(left);
                 }
             }
+            // The player ends the process when it quits, threads the scripts left running included.
+            Environment.Exit(0);
             return 0;
         }
     }

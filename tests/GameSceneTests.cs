@@ -111,6 +111,23 @@ public class GameSceneTests
     }
 
     [Fact]
+    public void QuitEndsTheProgramAtTheTable()
+    {
+        string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "l8-quit-" + System.Guid.NewGuid().ToString("N"));
+        var start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Example.exe") + "\" \"" + data + "\" --game match")
+            { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+        using (var program = System.Diagnostics.Process.Start(start))
+        {
+            for (string line = ""; line != "Connected"; line = program.StandardOutput.ReadLine()) Assert.NotNull(line);
+            program.StandardInput.WriteLine("quit");
+            bool ended = program.WaitForExit(10000);
+            if (!ended) program.Kill();
+            System.IO.Directory.Delete(data, true);
+            Assert.True(ended);
+        }
+    }
+
+    [Fact]
     public void AMatchOnTheTableServerPlaysToTheEndScreenThenRematchesAndIsForfeited()
     {
         using (var game = new GameSession())
