@@ -102,7 +102,8 @@ namespace Example
             CanvasGroup group = t.GetComponent<CanvasGroup>();
             if (group != null && group.enabled && group.alpha == 0f) return true;
             if (!(t is RectTransform) || t.GetComponentInParent<Canvas>() == null) return false;
-            Vector2 at = PointerInput.ScreenPoint(t.gameObject);
+            // A canvas covers the screen in pixels, whatever camera draws it.
+            Vector2 at = t.TransformPoint(((RectTransform)t).rect.center);
             return at.x < 0f || at.y < 0f || at.x > UnityEngine.Screen.width || at.y > UnityEngine.Screen.height;
         }
 
@@ -123,6 +124,8 @@ namespace Example
             if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) line += ": \"" + text.text.Replace("\n", "\\n") + "\"";
             InputField input = t.GetComponent<InputField>();
             if (input != null) line += " [" + input.text + "]";
+            AudioSource sound = t.GetComponent<AudioSource>();
+            if (sound != null && sound.isPlaying && sound.clip != null) line += " (playing " + sound.clip.name + ")";
             lines.Add(line);
             foreach (Transform child in t) List(child, depth + 1, lines);
         }

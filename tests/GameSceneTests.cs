@@ -95,7 +95,7 @@ public class GameSceneTests
             Place(game, "AH", 3);
             Place(game, "KD", 0);
             Place(game, "KH", 0);
-            Assert.Equal("Pair", GameSession.Find("Hand Sounds").GetComponent<AudioSource>().clip.name);
+            Assert.Contains("Hand Sounds (playing Pair)", Example.Host.Screen());
             Assert.False(Table.playerPiles[0].GetCardAt(1).Revealed);
 
             // A third card for the hole hand in the row is refused while pile 4 is behind.

@@ -91,7 +91,7 @@ public class OfflineMatchTests : System.IDisposable
         }
         // The hole pile's second king made a pair, scored and announced.
         Assert.Equal((int)PokerHandType.Pair, animator.GetInteger("TextEffectNumber"));
-        Assert.Equal("Pair", announcer.handNameSource.clip.name);
+        Assert.Contains("Hand Announcer (playing Pair)", Example.Host.Screen());
         Assert.Equal(PokerHandType.Pair, announcer.evaluator.lastHand.type);
         Assert.Equal(0, announcer.evaluator.lastHand.pile);
 
