@@ -100,6 +100,8 @@ public class GameSceneTests
 
             // A third card for the hole hand in the row is refused while pile 4 is behind.
             game.RunUntil(() => HandCard != null, what: "the next card");
+            // The bot's card went face down on its hole hand.
+            Assert.False(Table.opponentPiles[0].GetCardAt(0).Revealed);
             Assert.False(Table.playerPiles[0].glowy.activeSelf);
             string card = HandCard.name;
             Drag(game, card, "PlayerPile0");

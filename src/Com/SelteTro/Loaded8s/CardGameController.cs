@@ -1131,12 +1131,13 @@ namespace Com.SelteTro.Loaded8s
                     pileNum = 4;
                 else
                     pileNum = lastOpponentPileAdded - 1;
-                if (IsConcealNeeded(guiController.table.opponentPiles[pileNum]))
+                bool conceal = IsConcealNeeded(guiController.table.opponentPiles[pileNum]);
+                if (conceal)
                     c.ConcealCard(false);
                 // A short delay lets the drawn card show before it is placed.
                 StartCoroutine(WaitFor(.3f, new System.Action(() =>
                 {
-                    PlayOpponentMove(c.name, pileNum, false);
+                    PlayOpponentMove(c.name, pileNum, conceal);
                 })));
             }
             return true;
