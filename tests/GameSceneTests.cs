@@ -59,6 +59,11 @@ public class GameSceneTests
             Place(game, "9C", 2);
             Place(game, "4D", 0);
             game.RunUntil(() => HandCard != null && HandCard.name == "7H", what: "7H");
+            // Placed face up, the card of the face-down step is a wrong move: its message shows again.
+            Drag(game, "7H", "PlayerPile3");
+            Assert.Equal(0, Table.playerPiles[3].Count);
+            string swipe = "Tutorial Text: \"" + LanguageManager.Instance.GetTextValue("tutorial-swipe") + "\"";
+            game.RunUntil(() => Example.Host.Screen().Contains(swipe), what: "the swipe message on the screen");
             Drag(game, "FlipArea", "PlayerHandPile");
             Assert.False(HandCard.Revealed);
             Place(game, "7H", 3);

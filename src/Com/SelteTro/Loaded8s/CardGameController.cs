@@ -540,8 +540,8 @@ namespace Com.SelteTro.Loaded8s
 
         /// <summary>
         /// Validates a drop from the player. Drops on anything other than a player pile are
-        /// accepted without action. Returns false when the pile is not allowed or when the card had
-        /// to be turned face up first, so the player has to drop again.
+        /// accepted without action. Returns false when the pile is not allowed, when the card had
+        /// to be turned face up first or when the tutorial refuses it, so the player has to drop again.
         /// </summary>
         public bool CheckPlayerMove(Card card, Pile targetPile)
         {
@@ -566,7 +566,8 @@ namespace Com.SelteTro.Loaded8s
                     // wait for it to come back.
                     if (gameType == GameType.Undefined || gameType == GameType.Tutorial)
                     {
-                        TutorialDispatcher.CardPlaced();
+                        if (!TutorialDispatcher.CardPlaced(card.Revealed))
+                            return false;
                         PlayPlayerMove(pile.PileNumber, card.Revealed);
                     }
                     else

@@ -107,12 +107,17 @@ namespace Com.SelteTro.Loaded8s
 
         /// <summary>
         /// Called by CardGameController for an accepted placement, before the card is moved.
+        /// False refuses a face-up card at the face-down step: a wrong move.
         /// </summary>
-        public static void CardPlaced()
+        public static bool CardPlaced(bool revealed)
         {
             if (!Running || !waitingForPlacement)
             {
-                return;
+                return true;
+            }
+            if (revealed && steps[current].swipeMessage != null)
+            {
+                return false;
             }
             waitingForPlacement = false;
             waitingForSwipe = false;
@@ -120,6 +125,7 @@ namespace Com.SelteTro.Loaded8s
             // The pile's glow, lit by DrawCard, goes out with the turn.
             game.GuiController.StopAllGlowy();
             After(TurnDelay, OpponentTurn);
+            return true;
         }
 
         public static void WrongMove()
