@@ -97,7 +97,7 @@ public class WorldTests
             Set(me, "yonies", 100);
             ClickForMessage(game, "Miami");
             game.Click("Positive Button");
-            game.RunUntil(() => Message() == "You already own this item.", what: "the refusal, not " + Message());
+            game.RunUntil(() => Message() == "You don't have enough yonies.", what: "the refusal, not " + Message());
             game.Run(100);
             Assert.Equal("Airport_001", SceneManager.GetActiveScene().name);
             Assert.Equal("NewYork", Get(me, "currentCity"));

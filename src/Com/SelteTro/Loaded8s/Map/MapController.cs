@@ -124,7 +124,9 @@ public class MapController : MonoBehaviour {
 			BoughtTicket(mapPoint);
 		} else {
 			buying = false;
-			Toolbox.message.OK(response.error == ErrorType.RESULT ? "cant-buy" : "failed-connect");
+			// The server refuses with code 3 for too few yonies and 4 for too low a level.
+			string refusal = response.errorCode == 3 ? "out-of-yonis" : response.errorCode == 4 ? "city-locked" : "purchase-failed";
+			Toolbox.message.OK(response.error == ErrorType.RESULT ? refusal : "failed-connect");
 		}
 	}
 
