@@ -59,6 +59,11 @@ public class GameSceneTests
             Place(game, "9C", 2);
             Place(game, "4D", 0);
             game.RunUntil(() => HandCard != null && HandCard.name == "7H", what: "7H");
+            // Placed face up, the card of the face-down step is a wrong move: its message shows again.
+            Drag(game, "7H", "PlayerPile3");
+            Assert.Equal(0, Table.playerPiles[3].Count);
+            string swipe = "Tutorial Text: \"" + LanguageManager.Instance.GetTextValue("tutorial-swipe") + "\"";
+            game.RunUntil(() => Example.Host.Screen().Contains(swipe), what: "the swipe message on the screen");
             Drag(game, "FlipArea", "PlayerHandPile");
             Assert.False(HandCard.Revealed);
             Place(game, "7H", 3);
@@ -95,11 +100,13 @@ public class GameSceneTests
             Place(game, "AH", 3);
             Place(game, "KD", 0);
             Place(game, "KH", 0);
-            Assert.Equal("Pair", GameSession.Find("Hand Sounds").GetComponent<AudioSource>().clip.name);
+            Assert.Contains("Hand Sounds (playing Pair)", Example.Host.Screen());
             Assert.False(Table.playerPiles[0].GetCardAt(1).Revealed);
 
             // A third card for the hole hand in the row is refused while pile 4 is behind.
             game.RunUntil(() => HandCard != null, what: "the next card");
+            // The bot's card went face down on its hole hand.
+            Assert.False(Table.opponentPiles[0].GetCardAt(0).Revealed);
             Assert.False(Table.playerPiles[0].glowy.activeSelf);
             string card = HandCard.name;
             Drag(game, card, "PlayerPile0");
@@ -107,6 +114,23 @@ public class GameSceneTests
             Assert.Equal(card, HandCard.name);
             Place(game, card, 4);
             Assert.Equal(1, Table.playerPiles[4].Count);
+        }
+    }
+
+    [Fact]
+    public void QuitEndsTheProgramAtTheTable()
+    {
+        string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "l8-quit-" + System.Guid.NewGuid().ToString("N"));
+        var start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Example.exe") + "\" \"" + data + "\" --game match")
+            { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+        using (var program = System.Diagnostics.Process.Start(start))
+        {
+            for (string line = ""; line != "Connected"; line = program.StandardOutput.ReadLine()) Assert.NotNull(line);
+            program.StandardInput.WriteLine("quit");
+            bool ended = program.WaitForExit(10000);
+            if (!ended) program.Kill();
+            System.IO.Directory.Delete(data, true);
+            Assert.True(ended);
         }
     }
 
