@@ -1,7 +1,11 @@
+using System;
+using System.Diagnostics;
+using System.IO;
 using Com.SelteTro.Loaded8s;
 using SmartLocalization;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>The "Game" scene as the host opens it (--game tutorial|practice|match), played with
 /// the host's drags and clicks.</summary>
@@ -120,16 +124,16 @@ public class GameSceneTests
     [Fact]
     public void QuitEndsTheProgramAtTheTable()
     {
-        string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "l8-quit-" + System.Guid.NewGuid().ToString("N"));
-        var start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Example.exe") + "\" \"" + data + "\" --game match")
+        string data = Path.Combine(Path.GetTempPath(), "l8-quit-" + Guid.NewGuid().ToString("N"));
+        var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.exe") + "\" \"" + data + "\" --game match")
             { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
-        using (var program = System.Diagnostics.Process.Start(start))
+        using (Process program = Process.Start(start))
         {
             for (string line = ""; line != "Connected"; line = program.StandardOutput.ReadLine()) Assert.NotNull(line);
             program.StandardInput.WriteLine("quit");
             bool ended = program.WaitForExit(10000);
             if (!ended) program.Kill();
-            System.IO.Directory.Delete(data, true);
+            Directory.Delete(data, true);
             Assert.True(ended);
         }
     }
