@@ -71,6 +71,13 @@ public class SequenceTests
         }
     }
 
+    /// <summary>How far the global UI's profile block is faded in.</summary>
+    static float GlobalUI()
+    {
+        GameObject block = GameSession.Find("Profile Block");
+        return block == null ? 0f : block.GetComponent<CanvasGroup>().alpha;
+    }
+
     [Fact]
     public void TheCityStartsAsThePlayersStateSaysAndItsTourReportsTheCityTutorialsEnd()
     {
@@ -80,6 +87,7 @@ public class SequenceTests
             game.Click("City Exit");
             WaitForCity(game);
             game.RunUntil(() => TextBox() == "Welcome to the city! Tap a venue to go in.", what: "the city dispatcher's text");
+            game.RunUntil(() => GlobalUI() == 1f, what: "the global UI, turned on by the greeting");
             Assert.NotNull(GameSession.Find("City Tour"));
             Assert.NotNull(GameSession.Find("Tripod"));
             Assert.Null(GameSession.Find("Hand"));
@@ -87,6 +95,7 @@ public class SequenceTests
             game.Click("City Tour");
             game.RunUntil(() => Toolbox.scene.currentLocation.location == Location.NewYorkTutorial && GameSession.Find("Skip Fly By") != null, what: "the fly-by");
             game.RunUntil(() => TextBox() == "This is New York, the city that never sleeps.", what: "the fly-by's text");
+            game.RunUntil(() => GlobalUI() == 0f, what: "the global UI, turned off for the fly-by");
             Assert.Null(GameSession.Find("City Dispatcher"));
             Assert.True(((Dictionary<string, bool>)Get(me, "subTutorial"))["city"]);
 
