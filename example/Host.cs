@@ -125,7 +125,7 @@ namespace Example
             InputField input = t.GetComponent<InputField>();
             if (input != null) line += " [" + input.text + "]";
             AudioSource sound = t.GetComponent<AudioSource>();
-            if (sound != null && sound.isPlaying && sound.clip != null) line += " (playing " + sound.clip.name + ")";
+            if (sound != null && sound.clip != null) line += " (playing " + sound.clip.name + ")"; // clips are set as they play
             lines.Add(line);
             foreach (Transform child in t) List(child, depth + 1, lines);
         }

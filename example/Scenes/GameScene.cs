@@ -283,25 +283,8 @@ namespace Example.Scenes
             DisappearingUIElement panel = Example.Build.Panel("End Panel", go.transform);
             Transform t = panel.transform;
 
-            GameObject statusObject = Example.Build.UI("End Status", t);
-            Example.Build.Add<Animator>(statusObject);
-            EndStatus status = Example.Build.Add<EndStatus>(statusObject, s => {
-                s.im = Example.Build.UI<Image>("End Status Image", statusObject.transform);
-                s.parent = statusObject.transform;
-                s.prefabPosition = Example.Build.Object("Avatar Position", statusObject.transform).transform;
-                s.avatarTransform = s.prefabPosition;
-                s.winSound = Example.Build.Add<AudioSource>(Example.Build.Object("Win Sound", statusObject.transform));
-                s.loseSound = Example.Build.Add<AudioSource>(Example.Build.Object("Lose Sound", statusObject.transform));
-                s.starParticle = Example.Build.Add<ParticleSystem>(Example.Build.Object("Stars", statusObject.transform));
-            });
-
-            GameObject bestHandObject = Example.Build.UI("Best Hand", t);
-            BestHandUi bestHand = Example.Build.Add<BestHandUi>(bestHandObject, b => {
-                b.cardsPool = FacesPool(t);
-                b.cards = new List<Image>();
-                for (int i = 0; i < 5; i++)
-                    b.cards.Add(Example.Build.UI<Image>("Best Hand Card " + i, bestHandObject.transform));
-            });
+            EndStatus status = TableScene.BuildEndStatus(t);
+            BestHandUi bestHand = TableScene.BuildBestHand(t, FacesPool(t));
 
             GameObject teamExp = Example.Build.UI("Team Experience", t);
             teamExp.SetActive(false);

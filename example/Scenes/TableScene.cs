@@ -248,25 +248,8 @@ namespace Example.Scenes
             DisappearingUIElement panel = Example.Build.Panel("End Game Panel", go.transform);
             Transform t = panel.transform;
 
-            GameObject statusObject = Example.Build.UI("End Status", t);
-            Example.Build.Add<Animator>(statusObject);
-            EndStatus status = Example.Build.Add<EndStatus>(statusObject, s => {
-                s.im = Example.Build.UI<Image>("End Status Image", statusObject.transform);
-                s.parent = statusObject.transform;
-                s.prefabPosition = Example.Build.Object("Avatar Position", statusObject.transform).transform;
-                s.avatarTransform = s.prefabPosition;
-                s.winSound = Example.Build.Add<AudioSource>(Example.Build.Object("Win Sound", statusObject.transform));
-                s.loseSound = Example.Build.Add<AudioSource>(Example.Build.Object("Lose Sound", statusObject.transform));
-                s.starParticle = Example.Build.Add<ParticleSystem>(Example.Build.Object("Stars", statusObject.transform));
-            });
-
-            GameObject bestHandObject = Example.Build.UI("Best Hand", t);
-            BestHandUi bestHand = Example.Build.Add<BestHandUi>(bestHandObject, b => {
-                b.cardsPool = pool;
-                b.cards = new List<Image>();
-                for (int i = 0; i < 5; i++)
-                    b.cards.Add(Example.Build.UI<Image>("Best Hand Card " + i, bestHandObject.transform));
-            });
+            EndStatus status = TableScene.BuildEndStatus(t);
+            BestHandUi bestHand = TableScene.BuildBestHand(t, pool);
 
             GameObject rematchObject = Example.Build.UI("Rematch", t);
             EndGameRematch rematch = Example.Build.Add<EndGameRematch>(rematchObject, r => r.timer = BuildTimer("Rematch Timer", rematchObject.transform));
@@ -291,6 +274,35 @@ namespace Example.Scenes
             viewScore.GetComponent<Button>().onClick.AddPersistentListener(endGame.Show);
             Example.Build.Button("Table View Button", t, "View table").onClick.AddPersistentListener(endGame.Hide);
             return endGame;
+        }
+
+        /// <summary>The end screen's win or loss status, with the place of the player's avatar
+        /// (both tables' end screens hold it).</summary>
+        public static EndStatus BuildEndStatus(Transform parent)
+        {
+            GameObject statusObject = Example.Build.UI("End Status", parent);
+            Example.Build.Add<Animator>(statusObject);
+            return Example.Build.Add<EndStatus>(statusObject, s => {
+                s.im = Example.Build.UI<Image>("End Status Image", statusObject.transform);
+                s.parent = statusObject.transform;
+                s.prefabPosition = Example.Build.Object("Avatar Position", statusObject.transform).transform;
+                s.avatarTransform = s.prefabPosition;
+                s.winSound = Example.Build.Add<AudioSource>(Example.Build.Object("Win Sound", statusObject.transform));
+                s.loseSound = Example.Build.Add<AudioSource>(Example.Build.Object("Lose Sound", statusObject.transform));
+                s.starParticle = Example.Build.Add<ParticleSystem>(Example.Build.Object("Stars", statusObject.transform));
+            });
+        }
+
+        /// <summary>The best hand's five cards, showing the faces of the pool's cards.</summary>
+        public static BestHandUi BuildBestHand(Transform parent, CardsController pool)
+        {
+            GameObject bestHandObject = Example.Build.UI("Best Hand", parent);
+            return Example.Build.Add<BestHandUi>(bestHandObject, b => {
+                b.cardsPool = pool;
+                b.cards = new List<Image>();
+                for (int i = 0; i < 5; i++)
+                    b.cards.Add(Example.Build.UI<Image>("Best Hand Card " + i, bestHandObject.transform));
+            });
         }
 
         // Hint panels stay active (faded out) so that they wake with the scene.

@@ -17,8 +17,6 @@ namespace UnityEngine.Events
 
         protected void Add(Delegate call) { calls.Add(call); }
 
-        protected void Remove(Delegate call) { calls.Remove(call); }
-
         /// <summary>The host's part: a listener wired in the scene file. It runs before the
         /// runtime ones and RemoveAllListeners keeps it, as in the engine.</summary>
         protected void AddPersistent(Delegate call) { persistentCalls.Add(call); }
@@ -49,7 +47,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void AddPersistentListener(UnityAction call) { AddPersistent(call); }
 
         public void Invoke()
@@ -62,7 +59,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 
         public void Invoke(T0 arg0)
         {

@@ -17,24 +17,9 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+        public void SetFloat(string name, float value) { }
 
-        public void SetFloat(string name, float value) { floats[name] = value; }
-
-        public float GetFloat(string name)
-        {
-            float value;
-            return floats.TryGetValue(name, out value) ? value : 0f;
-        }
-
-        public void SetTexture(string name, Texture value) { textures[name] = value; }
-
-        public Texture GetTexture(string name)
-        {
-            Texture value;
-            return textures.TryGetValue(name, out value) ? value : null;
-        }
+        public void SetTexture(string name, Texture value) { }
     }
 
     public static class RenderSettings
@@ -72,8 +57,6 @@ namespace UnityEngine
         public void SetMesh(Mesh mesh) { this.mesh = mesh; }
 
         public void SetMaterial(Material material, int index) { materials[index] = material; }
-
-        public Material GetMaterial(int index) { return materials[index]; }
     }
 
     public sealed class Camera : Behaviour
@@ -158,9 +141,7 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
-        public void Play() { isPlaying = true; }
+        public void Play() { }
     }
 
     public enum AnimatorControllerParameterType
