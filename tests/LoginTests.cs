@@ -1,4 +1,6 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using Com.SelteTro.Loaded8s;
 using Com.SelteTro.Loaded8s.Store;
 using SmartLocalization;
@@ -207,7 +209,9 @@ public class LoginTests
             Type(game, "ForgotEmail", "ann@x.org");
             game.Click("Send Email Button");
             game.RunUntil(step2, what: "step 2");
-            string pin = GameSession.Find("Pin").GetComponent<InputField>().text;
+            // The PIN goes to the account's mail, not back to whoever asked for it.
+            Assert.Equal("", GameSession.Find("Pin").GetComponent<InputField>().text);
+            string pin = game.server.MailedPin("ann@x.org").ToString();
             Type(game, "Pin", ((int.Parse(pin) + 1) % 10000).ToString());
             Type(game, "NewPassword", "secret2");
             Type(game, "ConfirmNewPassword", "secret2");
@@ -223,6 +227,7 @@ public class LoginTests
             Type(game, "ForgotEmail", "ann@x.org");
             game.Click("Send Email Button");
             game.RunUntil(step2, what: "step 2");
+            Type(game, "Pin", game.server.MailedPin("ann@x.org").ToString());
             Type(game, "NewPassword", "secret2");
             Type(game, "ConfirmNewPassword", "secret2");
             game.Click("Change Password Button");
@@ -238,16 +243,56 @@ public class LoginTests
     {
         using (GameSession game = Start())
         {
+            // After a sign-up the renewal logs in: the sign-up sent again would be refused.
+            SignUp(game, "Register Button", "ann_1", "secret1", "secret1", "ann@x.org");
+            game.RunUntil(LoggedIn, what: "the sign-up");
+            game.server.Expire();
+            PlayerDataResponse reply = null;
+            NetworkController.instance.GetUserData(res => reply = res);
+            game.RunUntil(() => reply != null, what: "the reply after the sign-up");
+            Assert.Equal(ErrorType.ALL_FINE, reply.error);
+
+            Restart(game);
             game.Click("Guest Button");
             game.RunUntil(LoggedIn, what: "the guest login");
             string token = NetworkController.instance.token;
 
             game.server.Expire();
-            PlayerDataResponse reply = null;
+            reply = null;
             NetworkController.instance.GetUserData(res => reply = res);
             game.RunUntil(() => reply != null, what: "the reply");
             Assert.Equal(ErrorType.ALL_FINE, reply.error);
             Assert.NotEqual(token, NetworkController.instance.token);
+
+            // A server that keeps refusing the renewed session: after three renewals the call fails.
+            reply = null;
+            game.server.Expire();
+            NetworkController.instance.GetUserData(res => reply = res);
+            game.RunUntil(() => { game.server.Expire(); return reply != null; }, what: "the refusal");
+            Assert.Equal(ErrorType.RESULT, reply.error);
+            Assert.Equal(350, reply.errorCode);
+
+            // A server that does not answer: the call times out and the next one goes out.
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            try
+            {
+                NetworkController.instance.timeout = 1f;
+                WWW.apiBaseUrl = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/";
+                reply = null;
+                NetworkController.instance.GetUserData(res => reply = res);
+                game.RunUntil(() => reply != null, 10f, "the timeout");
+                Assert.Equal(ErrorType.TIMED_OUT, reply.error);
+            }
+            finally
+            {
+                WWW.apiBaseUrl = game.server.ApiUrl;
+                silent.Stop();
+            }
+            reply = null;
+            NetworkController.instance.GetUserData(res => reply = res);
+            game.RunUntil(() => reply != null, what: "the next reply");
+            Assert.Equal(ErrorType.ALL_FINE, reply.error);
         }
     }
 

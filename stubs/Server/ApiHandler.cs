@@ -170,7 +170,10 @@ namespace Loaded8sServer {
 				}
 				int pin = data.random.Next(1000, 10000);
 				data.pins[email.ToLowerInvariant()] = new KeyValuePair<int, DateTime>(pin, DateTime.UtcNow.AddMinutes(10));
-				return new JObject { ["pin"] = pin };
+				// The PIN goes to the account's e-mail, never back to the requester: here the mail is
+				// a line on the console.
+				Console.WriteLine("Mail to " + email + ": your password PIN is " + pin);
+				return new JObject();
 			}
 			case "ChangePassword":
 				return ChangePassword(form);

@@ -88,6 +88,14 @@ namespace Loaded8sServer {
 			}
 		}
 
+		/// <summary>The PIN last mailed to that address (the mail is a line on the console), or 0.</summary>
+		public int MailedPin(string email) {
+			lock(data.sync) {
+				KeyValuePair<int, DateTime> pin;
+				return data.pins.TryGetValue(email.ToLowerInvariant(), out pin) ? pin.Key : 0;
+			}
+		}
+
 		public void Dispose() {
 			if(http != null) {
 				HttpListener listener = http;

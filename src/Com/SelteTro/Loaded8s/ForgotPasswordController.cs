@@ -60,8 +60,9 @@ namespace Com.SelteTro.Loaded8s
 				{
 					switch (res.error){
 					case ErrorType.ALL_FINE:
-						validation.text = res.pin.ToString();
-						Debug.Log("PIN received");
+						// The PIN goes to the account's e-mail; the player types it here.
+						validation.text = string.Empty;
+						Debug.Log("PIN sent");
 						OpenStep2();
 						break;
 					case ErrorType.PERLIMINARY:
@@ -74,6 +75,10 @@ namespace Com.SelteTro.Loaded8s
 						if(res.errorCode == 2)
 						{
 							MessageController.OKBox("no-user-found", Close);
+						}
+						else
+						{
+							MessageController.OKBox(res.errorMsg, Close);
 						}
 						break;
 					}
@@ -92,9 +97,15 @@ namespace Com.SelteTro.Loaded8s
 				return;
 			}
 
+			int pin;
+			if(!int.TryParse(validation.text, out pin)){
+				MessageController.OKBox("invalid-pin", Close);
+				return;
+			}
+
 			slider.SlideOut(null);
 
-			GameController.Instance.networkController.ChangePassword(newPassword.text, int.Parse(validation.text), emailString, (NetworkResponse res)=>
+			GameController.Instance.networkController.ChangePassword(newPassword.text, pin, emailString, (NetworkResponse res)=>
 				{
 					switch (res.error){
 					case ErrorType.ALL_FINE:
@@ -114,6 +125,10 @@ namespace Com.SelteTro.Loaded8s
 						else if(res.errorCode == 341)
 						{
 							MessageController.OKBox("pin-expired", Close);
+						}
+						else
+						{
+							MessageController.OKBox(res.errorMsg, Close);
 						}
 						break;
 					}

@@ -159,8 +159,7 @@ namespace Com.SelteTro.Loaded8s {
 		}
 
 		/// <summary>
-		/// The timeout only marks the error; the loop still waits until the request completes. A
-		/// network error found afterwards replaces TIMED_OUT with NETWORK.
+		/// Past the timeout the wait ends with TIMED_OUT, and a reply that comes later is not read.
 		/// </summary>
 		IEnumerator WaitOnRequest(NetworkResponse res, Action callback) {
 			float time = 0;
@@ -172,6 +171,7 @@ namespace Com.SelteTro.Loaded8s {
 				if(time > timeout) {
 					res.error = ErrorType.TIMED_OUT;
 					res.errorMsg = "Request timed out";
+					break;
 				}
 			}
 
@@ -194,6 +194,10 @@ namespace Com.SelteTro.Loaded8s {
 			};
 			
 			SendToApi("RegisterUser", parameters, res, () => {
+				// A session is renewed by logging in: the registration sent again would be refused.
+				if(res.error == ErrorType.ALL_FINE) {
+					loginParams = new Request("AuthenticateUser", new {loginUserName = userName, loginPassword = password}, res, null);
+				}
 				if(callback != null) {
 					callback(res);
 				}
@@ -269,7 +273,7 @@ namespace Com.SelteTro.Loaded8s {
 			AuthenticateUserResponse res = new AuthenticateUserResponse();
 			var parameters = new { deviceId };
 
-			SendToApi("/AuthenticateGuest", parameters, res, () => {
+			SendToApi("AuthenticateGuest", parameters, res, () => {
 				if(callback != null) {
 					callback(res);
 				}
@@ -716,9 +720,7 @@ namespace Com.SelteTro.Loaded8s {
 				res.request = new WWW(url);
 			}
 			
-			// This count is local to one SendToApi call. The retry below calls SendToApi again,
-			// which starts a new count from zero.
-			int reauthentications = 0;
+			// The renewals are counted on the response, which the retry below sends again.
 			StartCoroutine(WaitOnRequest(res, () => {
 				// The busy flag is cleared before the response is handled, so requests sent from
 				// inside this handler or its callback go straight out instead of into the queue.
@@ -751,8 +753,8 @@ namespace Com.SelteTro.Loaded8s {
 							if(res.errorCode == 350) {
 								if(loginParams != null) {
 									AuthenticateUserResponse aRes = new AuthenticateUserResponse();
-									reauthentications++;
-									if(reauthentications < 3) {
+									res.reauthentications++;
+									if(res.reauthentications < 3) {
 										SendToApi(loginParams.path, loginParams.parameters, aRes, () => {
 											if(aRes.error == ErrorType.ALL_FINE) {
 												// The error is reset to NONE so the retried request
@@ -787,9 +789,9 @@ namespace Com.SelteTro.Loaded8s {
 							res.Parse(responseReader["data"]);
 
 							// Only a successful reply to a request whose response is an
-							// AuthenticateUserResponse (including RegisterResponse) becomes the
-							// stored login used for renewal. Its token is added to every later
-							// request.
+							// AuthenticateUserResponse becomes the stored login used for renewal
+							// (RegisterUser then stores the matching login). Its token is added
+							// to every later request.
 							if(res is AuthenticateUserResponse) {
 								AuthenticateUserResponse authRes = res as AuthenticateUserResponse;
 								loginParams = new Request(path, parameters, res, callback);
@@ -836,6 +838,7 @@ namespace Com.SelteTro.Loaded8s {
 		public string errorMsg;
 		public int errorCode;
 		public WWW request;
+		internal int reauthentications;
 
 		/// <summary>
 		/// Each public field, including inherited ones, is filled from the JSON key that matches
