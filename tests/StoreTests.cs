@@ -136,6 +136,12 @@ public class StoreTests
             game.Click("Item red");
             GameSession.Find("Cards Store").GetComponent<Com.SelteTro.Loaded8s.Store.StoreController>().BuyButtonClicked();
             Message(game, "cant-buy");
+            Answer(game, "Ambiguous Button");
+
+            // A shop of one item opens with that item selected.
+            Toolbox.game.storeItemsData.RemoveAll(d => d.type == 7 && d.id != "jp_shades");
+            OpenShop(game, "Juice Points", "jp_shades");
+            Assert.Equal("jp shades", GameSession.Find("Juice Points Detail Title").GetComponent<Text>().text);
         }
     }
 

@@ -50,7 +50,7 @@ namespace Com.SelteTro.Loaded8s.Store{
 				newItemView.Populate (itemData, playerData, GetItemSprite(data));
 			}
 
-			// Card stores use the base random pick, which needs at least four items.
+			// Card stores use the base random pick.
 			SelectAnItem ();
 		}
 

@@ -60,6 +60,9 @@ namespace Com.SelteTro.Loaded8s.Store
             // The tutorial always opens store type 5, and del runs after its first successful
             // purchase.
             OpenStore(5);
+            // A guest gets the store's message instead and the screen stays as it was.
+            if (Toolbox.game.persistentData.loginType == PersistentData.LoginType.GUEST)
+                return;
             var sc = GetStore(5);
             Toolbox.globalUI.ChangeUIStatus(UIStatus.OFF);
             returnButton.SetActive(false);
@@ -99,8 +102,8 @@ namespace Com.SelteTro.Loaded8s.Store
 
                     sc.ShowShopButton();
                     sc.Populate(items, Toolbox.game.playerData);
-                    // Added on every open and removed only in OnShopClicked, so reopening without
-                    // clicking Shop stacks handlers.
+                    // Removed first, so reopening without clicking Shop keeps one handler.
+                    sc.onShopClicked -= OnShopClicked;
                     sc.onShopClicked += OnShopClicked;
                 }
             }

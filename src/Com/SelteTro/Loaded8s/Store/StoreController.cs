@@ -82,9 +82,10 @@ namespace Com.SelteTro.Loaded8s.Store{
 
 		public virtual void SelectAnItem()
 		{
-			// Random.Range with ints excludes the upper bound, so only indexes 1 to Count-3 can be
-			// picked; fewer than four views gives an empty range.
-			activeViews[UnityEngine.Random.Range(1, activeViews.Count-2)].ItemClicked ();
+			// Random.Range with ints excludes the upper bound, so any view can be picked.
+			if(activeViews.Count > 0){
+				activeViews[UnityEngine.Random.Range(0, activeViews.Count)].ItemClicked ();
+			}
 		}
 
 		public void ShopButtonClicked()
