@@ -145,7 +145,17 @@ public class TeamsTests
             WaitForScene(game, "Club Lobby 001");
             game.Run(2);
             game.Click("Tournament Timer");
+            // The data is refreshed while the screen loads and no reply comes: the main page
+            // opens all the same, without a name and with its way in closed.
+            bool refreshed = false;
+            game.server.Offline = true;
+            Toolbox.tournament.UpdateTournamentData(() => refreshed = true);
+            game.RunUntil(() => refreshed, what: "the refresh");
+            game.server.Offline = false;
             WaitForScene(game, "Tournament");
+            game.RunUntil(() => GameSession.Find("Tournament Main").GetComponent<CanvasGroup>().alpha == 1f, what: "the main page");
+            Assert.Equal("", Text("Tournament Name"));
+            Assert.False(GameSession.Find("Enter Tournament Button").GetComponent<Button>().interactable);
             Assert.Empty(Engine.errors);
         }
     }

@@ -43,8 +43,8 @@ namespace Com.SelteTro.Loaded8s {
         }
 
         /// <summary>
-        /// A start request made before any instance exists is stored here; Awake clears it without
-        /// running it.
+        /// A start request made before any instance exists is stored here; Awake runs it and
+        /// clears it.
         /// </summary>
         static System.Action setCityState;
         
@@ -86,6 +86,7 @@ namespace Com.SelteTro.Loaded8s {
                 _instance = this;
 
                 if (setCityState != null) {
+                    setCityState();
                     setCityState = null;
                 }
             }

@@ -13,11 +13,16 @@ namespace Com.SelteTro.Loaded8s{
 		private static System.Action<PlayerDataResponse> aee;
 
 		private void OnEnable(){
-			// Subscribes only once the game is available; nothing here unsubscribes, so each
-			// enable adds another handler.
+			// Subscribes only once the game is available; OnDisable unsubscribes.
 			Toolbox.WaitForGame(() => {
 				Toolbox.game.onPlayerDataUpdated += LevelUp;
 			});
+		}
+
+		private void OnDisable(){
+			if(Toolbox.game != null){
+				Toolbox.game.onPlayerDataUpdated -= LevelUp;
+			}
 		}
 
 		/// <summary>

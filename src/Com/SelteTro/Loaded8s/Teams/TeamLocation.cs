@@ -99,6 +99,8 @@ namespace Com.SelteTro.Loaded8s.Teams
 					break;
 				default:
 					Debug.Log(response.error+": "+response.errorMsg);
+					// The team's details open without the top members.
+					OpenInformation();
 					break;
 				}
 			});
@@ -210,9 +212,11 @@ namespace Com.SelteTro.Loaded8s.Teams
 					break;
 				case ErrorType.PERLIMINARY:
 					Debug.Log("No Token, you arent connected to the game .... wtf are you doing here ?!");
+					OpenChoosingTeam();
 					break;
 				case ErrorType.NETWORK:
 					Debug.Log("Network error occured while retrieving store items: "+res.errorMsg);
+					OpenChoosingTeam();
 					break;
 				case ErrorType.RESULT:
 					if(res.errorCode == 43)
@@ -222,6 +226,7 @@ namespace Com.SelteTro.Loaded8s.Teams
 					else
 					{
 						Debug.Log("Serverside error occured while retriving store items: "+res.errorMsg);
+						OpenChoosingTeam();
 					}
 					break;
 				}

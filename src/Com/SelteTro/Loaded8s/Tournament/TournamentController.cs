@@ -186,7 +186,12 @@ namespace Com.SelteTro.Loaded8s.Tournament
 
 		public string GetTournamentName()
 		{
-			return tournamentData.tournamentName;
+			if(tournamentData != null)
+			{
+				return tournamentData.tournamentName;
+			}
+			// Empty while no data has arrived.
+			return string.Empty;
 		}
 
 		public void GoToTournament()
@@ -194,7 +199,7 @@ namespace Com.SelteTro.Loaded8s.Tournament
 			Debug.Log("Saw cutscene = " + Toolbox.game.playerData.GetFlag("sawTurneyCutscene"));
 			// The first visit during a running tournament goes to the penthouse cutscene and
 			// records the flag; later visits go straight to the bracket.
-			if(tournamentData.currentPhase > -1 && !Toolbox.game.playerData.GetFlag("sawTurneyCutscene"))
+			if(GetCurrentPhase() > -1 && !Toolbox.game.playerData.GetFlag("sawTurneyCutscene"))
 			{
 				Toolbox.scene.GoToLocation(Location.Penthouse);
 				Toolbox.network.ChangeFlag("sawTurneyCutscene", true,
