@@ -40,11 +40,12 @@ public class ProfileController : MonoBehaviour {
         level.text = lvl.ToString();
         yonies.text = yon.ToString();
         // A jp of -1 means another player: the experience bar is left unchanged and the juice text
-        // is disabled.
+        // is disabled until the own profile.
         if(jp != -1)
         {
             experience.UpdateExperience( exp, maxExp );
             juicePoints.text = jp.ToString();
+            juicePoints.enabled = true;
         }
         else
         {

@@ -160,8 +160,8 @@ namespace Com.SelteTro.Loaded8s
 
                 button.gameObject.SetActive(true);
 
-                //get text and translate it
-                button.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue(text);
+                //get text and translate it; a text with no key shows as it is
+                button.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue(text) ?? text;
                 button.onClick.RemoveAllListeners();
                 if (clickEvent != null)
                     button.onClick.AddListener(delegate ()

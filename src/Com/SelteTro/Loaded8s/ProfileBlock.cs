@@ -82,7 +82,7 @@ namespace Com.SelteTro.Loaded8s
         }
         /// <summary>
         /// A jp of -1 marks the card as showing another player. The experience bar is then not
-        /// updated and the juice text is disabled, and nothing here turns it back on.
+        /// updated and the juice text is disabled until a card of the local player.
         /// </summary>
         public void Populate( string disName, int exp, int maxExp, int lvl, int yon, int jp, Sprite image, bool male = true, Sprite team = null )
         {
@@ -93,6 +93,7 @@ namespace Com.SelteTro.Loaded8s
             {
                 experience.UpdateExperience( exp, maxExp );
                 juicePoints.text = jp.ToString();
+                juicePoints.enabled = true;
             }
             else
             {

@@ -281,11 +281,7 @@ namespace Com.SelteTro.Loaded8s.Characters {
                     }
 
                     StartCoroutine(VCo.WaitFor(time, () => {
-                        // "Sit" is cleared only when the block also names an animation, so a Sit
-                        // block with None stays seated into the next block.
-                        if (blockAction.animation != Animation.None) {
-                            animator.SetBool("Sit", false);
-                        }
+                        animator.SetBool("Sit", false);
 
                         StartCoroutine(VCo.WaitFor(1, () => {
                             DoNextAction();

@@ -52,10 +52,8 @@ namespace Com.SelteTro.Loaded8s.PlayerProfileBlock
             teamName.text = "Team Name: " + TeamGlobalController.Instance.GetTeamData(pData.teamId).name;
             yonis.text = "Yonis: " + p.yonis;
             juicePoints.text = "Juice Points: " + p.juicePoints;
-            // These two labels have no separator, so the number is written directly after the
-            // word.
-            experience.text = "Experience" + p.experience;
-            teamPoints.text = "Team Points" + p.userTeamPoints;
+            experience.text = "Experience: " + p.experience;
+            teamPoints.text = "Team Points: " + p.userTeamPoints;
         }
 
         public override void Open()
