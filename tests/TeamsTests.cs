@@ -156,6 +156,23 @@ public class TeamsTests
             game.RunUntil(() => GameSession.Find("Tournament Main").GetComponent<CanvasGroup>().alpha == 1f, what: "the main page");
             Assert.Equal("", Text("Tournament Name"));
             Assert.False(GameSession.Find("Enter Tournament Button").GetComponent<Button>().interactable);
+
+            // With the data back the way in opens; a refresh with no reply then leaves the slots empty.
+            refreshed = false;
+            Toolbox.tournament.UpdateTournamentData(() => refreshed = true);
+            game.RunUntil(() => refreshed, what: "the data");
+            game.Click("Learn More Button");
+            game.RunUntil(() => GameSession.Find("Learn More Back Button") != null, what: "learn more");
+            game.Click("Learn More Back Button");
+            game.RunUntil(() => Text("Tournament Name") == "Daily Cup", what: "the main page again");
+            refreshed = false;
+            game.server.Offline = true;
+            Toolbox.tournament.UpdateTournamentData(() => refreshed = true);
+            game.RunUntil(() => refreshed, what: "the second refresh");
+            game.server.Offline = false;
+            game.Click("Enter Tournament Button");
+            game.RunUntil(() => GameSession.Find("Brackets") != null && GameSession.Find("Brackets").GetComponent<CanvasGroup>().alpha == 1f, what: "the empty brackets");
+            Assert.Equal("no team", Sprite("Slot 8"));
             Assert.Empty(Engine.errors);
         }
     }

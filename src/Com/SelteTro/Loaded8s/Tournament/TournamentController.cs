@@ -83,6 +83,11 @@ namespace Com.SelteTro.Loaded8s.Tournament
 
 		public int GetTeamIdAtBracket(int bracketId, int phase)
 		{
+			// No team while no data has arrived.
+			if(tournamentData == null)
+			{
+				return -1;
+			}
 			return RecursiveGetTeamId(bracketId, phase, phase);
 		}
 
