@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using Com.SelteTro.Loaded8s;
 using Serialization;
 using Serialization.MiniJSON;
@@ -23,6 +25,10 @@ public class SerializationTests
         public List<int> piles;
         public Card top;
         public Dictionary<string, Suit> trumps;
+        public string note;
+        public char mark;
+        public Dictionary<int, string> seats;
+        public string Dealer { get; set; }
     }
 
     [Fact]
@@ -45,10 +51,19 @@ public class SerializationTests
             cards = new[] { new Card { name = "KH", suit = Suit.Hearts }, new Card { suit = Suit.Clubs } },
             piles = new List<int> { 3, 1 },
             top = new Card { name = "2C", suit = Suit.Clubs },
-            trumps = new Dictionary<string, Suit> { { "first", Suit.Hearts } }
+            trumps = new Dictionary<string, Suit> { { "first", Suit.Hearts } },
+            note = "say \"hi\"\\\n", mark = 'x',
+            seats = new Dictionary<int, string> { { 3, "north" }, { 7, "south" } },
+            Dealer = "Ann"
         };
-        string json = Serializer.Serialize(hand);
+        // Written where a comma is the decimal separator: JSON numbers keep their point.
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        string json;
+        try { json = Serializer.Serialize(hand); }
+        finally { Thread.CurrentThread.CurrentCulture = culture; }
         Assert.Contains("\"suit\": \"Hearts\"", json);
+        Assert.Equal("x", ((Dictionary<string, object>)Json.Deserialize(json))["mark"]);
 
         var back = (Hand)Serializer.Deserialize(typeof(Hand), json);
         Assert.Equal(9000000000L, back.id);
@@ -59,6 +74,9 @@ public class SerializationTests
         Assert.Equal(new List<int> { 3, 1 }, back.piles);
         Assert.Equal("2C", back.top.name);
         Assert.Equal(Suit.Hearts, back.trumps["first"]);
+        Assert.Equal("say \"hi\"\\\n", back.note);
+        Assert.Equal(new Dictionary<int, string> { { 3, "north" }, { 7, "south" } }, back.seats);
+        Assert.Equal("Ann", back.Dealer);
     }
 
     [Fact]

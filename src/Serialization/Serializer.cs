@@ -196,9 +196,9 @@ namespace Serialization
 				// Loop through and convert each entry in hte dictionary
 				foreach( object key in jsonObjDict.Keys )
 				{
-					// JSON keys are always strings, so a primitive key such as int does not match
-					// the long check above and comes back as 0. Repeated keys then make Add throw.
-					retVal.Add( Deserialize( keyType, key ), Deserialize( type.GetGenericArguments()[ 1 ], jsonObjDict[ key ] ) );
+					// JSON keys are always strings: a primitive key is read from the JSON text inside
+					// it, as the writer below puts it there ("7" for 7).
+					retVal.Add( Deserialize( keyType, keyType.IsPrimitive ? MiniJSON.Json.Deserialize( (string)key ) : key ), Deserialize( type.GetGenericArguments()[ 1 ], jsonObjDict[ key ] ) );
 				}
 
 				return retVal;
@@ -234,8 +234,10 @@ namespace Serialization
 				// Loop through my object's members and handle recursively as needed
 				for( int fieldId = 0; fieldId < fields.Length; fieldId ++ )
 				{
+					// A backing field is looked up by the name the writer below gives it.
+					string fieldName = fields[ fieldId ].Name.Replace( "<", string.Empty ).Replace( ">", string.Empty );
 					// Does the JSON object contain a member with the same name as mine?
-					if( jsonDict.Contains( fields[ fieldId ].Name ) )
+					if( jsonDict.Contains( fieldName ) )
 					{
 						// Yes, so restore this object
 						object value;
@@ -245,11 +247,11 @@ namespace Serialization
 
 						if( protoValue != null )
 						{
-							value = Deserialize( fields[ fieldId ].FieldType, jsonDict[ fields[ fieldId ].Name ], protoValue );
+							value = Deserialize( fields[ fieldId ].FieldType, jsonDict[ fieldName ], protoValue );
 						}
 						else
 						{
-							value = Deserialize( fields[ fieldId ].FieldType, jsonDict[ fields[ fieldId ].Name ] );
+							value = Deserialize( fields[ fieldId ].FieldType, jsonDict[ fieldName ] );
 						}
 						
 						fields[ fieldId ].SetValue( retVal, value );
@@ -285,21 +287,31 @@ namespace Serialization
 			// Handle primitive types (char, sbyte, byte, short, ushort, int, uint, long, ulong, float, double) 
 			if( type.IsPrimitive )
 			{
-				// Other primitives are lower-cased so booleans print as true/false. A char is
-				// emitted without quotes.
+				// A char is written as a one-character string. Other primitives are written in the
+				// invariant culture (a point before decimals) and lower-cased so booleans print as
+				// true/false.
 				if( type == typeof (char) )
-					return obj.ToString();
+					return Serialize( obj.ToString() );
 				else
-					return obj.ToString().ToLower();
+					return Convert.ToString( obj, System.Globalization.CultureInfo.InvariantCulture ).ToLower();
 			}
 
 			// Handle string and enumeration types
 			else if( ( obj is string ) || ( type.IsEnum == true ) )
 			{
-				// Strings are wrapped without escaping, so quotes or backslashes inside them end
-				// up in the output as-is. Enums are written by name, which the enum reader above
-				// matches.
-				return "\"" + obj + "\"";
+				// Quotes, backslashes and control characters are escaped. Enums are written by
+				// name, which the enum reader above matches.
+				StringBuilder retVal = new StringBuilder( "\"" );
+				foreach( char c in obj.ToString() )
+				{
+					if( c == '"' || c == '\\' )
+						retVal.Append( '\\' ).Append( c );
+					else if( c < ' ' )
+						retVal.Append( "\\u" ).Append( ( (int)c ).ToString( "x4" ) );
+					else
+						retVal.Append( c );
+				}
+				return retVal.Append( "\"" ).ToString();
 			}
 
 			// Handle IList-inherited (array) types
@@ -339,9 +351,8 @@ namespace Serialization
 				// Enforce that the dictionary keys are primitive, enum or string
 				if( !( keyType.IsEnum || keyType.IsPrimitive || keyType == typeof (string) ) )
 				{
-					// A null result is appended by callers as an empty string, leaving a bare key
-					// with no value.
-					return null;
+					// Written as null, which the reader above also gives for such a dictionary.
+					return "null";
 				}
 
 				StringBuilder retVal = new StringBuilder();
@@ -360,7 +371,8 @@ namespace Serialization
 						retVal.Append( ", " );
 					}
 
-					retVal.Append( Serialize( key ) + ": " + Serialize( jsonObjDict[ key ] ) );
+					// JSON keys are strings: a primitive key is written as its JSON text in quotes.
+					retVal.Append( Serialize( key.GetType().IsPrimitive ? Serialize( key ) : key ) + ": " + Serialize( jsonObjDict[ key ] ) );
 				}
 				retVal.Append( "}" );
 				return retVal.ToString();
@@ -397,8 +409,7 @@ namespace Serialization
 					string retFieldName = fields[ fieldId ].Name;
 
 					// An auto-property backing field named "<Name>k__BackingField" becomes
-					// "Namek__BackingField" here. The reader looks fields up by their real name,
-					// so such values do not round-trip.
+					// "Namek__BackingField" here, the name the reader above looks it up by.
 					if( retFieldName.Contains("<") )
 					{
 						retFieldName = retFieldName.Replace("<",string.Empty);
