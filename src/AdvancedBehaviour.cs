@@ -30,26 +30,34 @@ public class AdvancedBehaviour : MonoBehaviour{
 	}
 	/// <summary>
 	/// Expects an ICoroutine returned by StartCoroutine above. Stopping this way runs no callbacks
-	/// and leaves the semaphore marked running until a newcomer finds its heartbeat stalled.
+	/// and frees the semaphore the routine holds.
 	/// </summary>
 	public void StopCoroutine (ICoroutine co){
 		CoroutineWrapper coro = co as CoroutineWrapper;
 		coro.runner.StopCoroutine(coro.unityObject);
+		if(coro.semaphore != null && coro.semaphore.holder == coro){
+			coro.semaphore.running = false;
+		}
 	}
 	
 	IEnumerator AdvancedCoroutine (CoroutineWrapper coObj){
 		bool keepGoing = true;
 		while (keepGoing) {
 			try{
-				// An exception counts as a kill: it is logged, OnKilled and Then run, and the
-				// semaphore stays marked running until the heartbeat check below frees it.
+				// An exception counts as a kill: it is logged, the semaphore it holds is freed, and
+				// OnKilled and Then run.
 				keepGoing = coObj.routine.MoveNext();
 			}catch(System.Exception e){
 				UnityEngine.Debug.LogException (e);
+				if(coObj.semaphore != null && coObj.semaphore.holder == coObj){
+					coObj.semaphore.running = false;
+				}
 				coObj.Killed ();
 				yield break;
 			}
-			if(coObj.routine.Current is BaseAquire){
+			// Current still holds the last value once the routine has ended; a request it made
+			// last is not made again.
+			if(keepGoing && coObj.routine.Current is BaseAquire){
 				if(semaphores == null){
 					semaphores = new Dictionary<int, Semaphore> ();
 				}
@@ -69,12 +77,13 @@ public class AdvancedBehaviour : MonoBehaviour{
 				
 				long lastFrame = coObj.semaphore.frame;
 				
-				// Waits one frame. If the holder's frame counter has not moved, the holder is
-				// treated as dead and the semaphore is freed.
+				// Waits one frame. A holder whose frame counter has not moved may only be waiting
+				// several frames or step after this routine; it is treated as dead, and the
+				// semaphore freed, when its runner is destroyed or inactive, which stops its steps.
 				if(coObj.semaphore.running){
 					yield return null;
 					//We check if the current semaphore is having updates - if not we reset it because the process crashed
-					if(lastFrame == coObj.semaphore.frame){
+					if(lastFrame == coObj.semaphore.frame && (coObj.semaphore.holder.runner == null || !coObj.semaphore.holder.runner.gameObject.activeInHierarchy)){
 						coObj.semaphore.running = false;
 					}
 				}
@@ -95,6 +104,7 @@ public class AdvancedBehaviour : MonoBehaviour{
 				
 				coObj.semaphore.running = true;
 				coObj.semaphore.kill = false;
+				coObj.semaphore.holder = coObj;
 			}
 			
 			//We need this independet of the code above to protect yielded semaphores
@@ -119,6 +129,7 @@ public class AdvancedBehaviour : MonoBehaviour{
 		public bool kill = false;
 		public bool running = false;
 		public long frame;
+		public CoroutineWrapper holder;
 	}
 	
 	class CoroutineWrapper : ICoroutine{

@@ -4,7 +4,7 @@ public class PulsingUIElement : MonoBehaviour {
 
 	public float speed = 3;
 	public float deltaMax = 2;
-	Transform basicTransform;
+	Vector3 basicScale;
 
 	float time = 0f;
 	bool pulse = false;
@@ -21,24 +21,31 @@ public class PulsingUIElement : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Stores the object's own Transform, not a copy, so it reads the live scale while pulsing.
+	/// Saves the scale to pulse from and return to, and starts the pulse at it; a call while
+	/// pulsing keeps the saved scale.
 	/// </summary>
 	public void SetPulse()
 	{
-		basicTransform = transform;
+		if( !pulse ){
+			basicScale = transform.localScale;
+			time = 0f;
+		}
 		pulse = true;
 	}
 		
 	public void StopPulse()
 	{
-		// basicTransform is only set by SetPulse, so calling this before SetPulse throws.
-		transform.localScale = basicTransform.localScale;
+		// Only a pulse has a saved scale to return to.
+		if( pulse ){
+			transform.localScale = basicScale;
+		}
 		pulse = false;
 	}
 
 	void Pulse()
 	{
-		transform.localScale = basicTransform.localScale * Mathf.Sin(Time.deltaTime * speed - (Mathf.PI / 2)) * deltaMax
-			                  + basicTransform.localScale * ( 1 + deltaMax);
+		time += Time.deltaTime;
+		transform.localScale = basicScale * Mathf.Sin(time * speed - (Mathf.PI / 2)) * deltaMax
+			                  + basicScale * ( 1 + deltaMax);
 	}
 }

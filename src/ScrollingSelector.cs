@@ -99,7 +99,10 @@ public class ScrollingSelector : AdvancedBehaviour, IBeginDragHandler, IEndDragH
 			}
 			elems = elemsList.ToArray();
 			StartCoroutine(VCo.WaitForFrames(1, () => {
-				currentlySelected = GetClosest();
+				// With no active child there is nothing to select.
+				if(elems.Length > 0){
+					currentlySelected = GetClosest();
+				}
 			}));
 		}
 	}
@@ -109,6 +112,9 @@ public class ScrollingSelector : AdvancedBehaviour, IBeginDragHandler, IEndDragH
 	}
 
 	private void ScrollChanged(Vector2 pos){
+		if(elems.Length == 0){
+			return;
+		}
 		currentlySelected = GetClosest();
 		// Join is disabled when the centred team is already selected; every child needs a
 		// NewTeamView.

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Com.SelteTro.Loaded8s;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
@@ -29,13 +30,13 @@ public class UIEffectsTests : System.IDisposable
     {
         public readonly List<string> log = new List<string>();
 
-        public IEnumerator Loop(BaseAquire request, string name)
+        public IEnumerator Loop(BaseAquire request, string name, float pause = 0f)
         {
             yield return request;
             while (true)
             {
                 log.Add(name);
-                yield return null;
+                yield return pause > 0f ? new WaitForSeconds(pause) : null;
             }
         }
     }
@@ -55,6 +56,14 @@ public class UIEffectsTests : System.IDisposable
         Frames(4);
         Assert.Equal(new[] { "a", "c" }, ended);
         Assert.Equal(new[] { "b", "b", "b", "b" }, looper.log);
+
+        // A holder waiting a second between its steps still holds its semaphore.
+        looper.StartCoroutine(looper.Loop(new AquireFirewallSemaphore("slow"), "d", 1f));
+        Frames(2);
+        looper.StartCoroutine(looper.Loop(new AquireFirewallSemaphore("slow"), "e")).OnKilled(() => ended.Add("e"));
+        Frames(4);
+        Assert.Equal(new[] { "a", "c", "e" }, ended);
+        Assert.DoesNotContain("e", looper.log);
     }
 
     [Fact]
@@ -107,6 +116,56 @@ public class UIEffectsTests : System.IDisposable
         Frames(150);
         Assert.Equal(new Vector2(0.5f, 1f), ((RectTransform)go.transform).pivot);
         Assert.Equal(new Vector3(2f, 2f, 1f), go.transform.localScale);
+        Assert.Empty(Engine.errors);
+    }
+
+    [Fact]
+    public void PulsingElementSwellsAndShrinksThenStopsAtItsSize()
+    {
+        var pulser = Panel(typeof(PulsingUIElement)).GetComponent<PulsingUIElement>();
+        pulser.deltaMax = 0.25f;
+        pulser.speed = Mathf.PI / (30f * Engine.FrameTime); // a swell and a shrink each 60 frames
+        pulser.SetPulse();
+        var sizes = new List<float>();
+        for (int i = 0; i < 90; i++)
+        {
+            Engine.Step();
+            sizes.Add(pulser.transform.localScale.x);
+        }
+        Assert.Equal(1.5f, sizes[29], 2);
+        Assert.Equal(1f, sizes[59], 2);
+        Assert.Equal(1.5f, sizes[89], 2);
+        pulser.StopPulse();
+        Engine.Step();
+        Assert.Equal(Vector3.one, pulser.transform.localScale);
+    }
+
+    [Fact]
+    public void ScrollingSelectorPicksTheNearestTileAndBearsLosingThemAll()
+    {
+        var carousel = new GameObject("Carousel", typeof(RectTransform));
+        GameObject content = Panel(typeof(ScrollRect), typeof(ScrollingSelector));
+        content.transform.SetParent(carousel.transform, false);
+        content.GetComponent<ScrollRect>().content = (RectTransform)content.transform;
+        var selector = content.GetComponent<ScrollingSelector>();
+        selector.onSelectedChagned = new ScrollingSelector.ChangedEvent();
+        selector.joinButton = new GameObject("Join", typeof(RectTransform), typeof(Button)).GetComponent<Button>();
+        var tiles = new List<GameObject>();
+        foreach (float x in new[] { 300f, 20f })
+        {
+            var tile = new GameObject("Tile", typeof(RectTransform), typeof(Image));
+            tile.transform.SetParent(content.transform, false);
+            tile.transform.localPosition = new Vector3(x, 0f, 0f);
+            tiles.Add(tile);
+        }
+        Frames(3);
+        Assert.Same(tiles[1].transform, selector.currentlySelected);
+
+        // The tiles go (a list with no teams) and the player drags the empty carousel.
+        foreach (GameObject tile in tiles) Object.Destroy(tile);
+        Frames(3);
+        content.GetComponent<ScrollRect>().OnDrag(new PointerEventData(null) { delta = new Vector2(-40f, 0f) });
+        Frames(3);
         Assert.Empty(Engine.errors);
     }
 
