@@ -65,6 +65,15 @@ public class GeometryTests : System.IDisposable
         Assert.True(square.OnLine(V(1, 0.05f)));
         Assert.False(square.OnLine(V(1, 0.4f)));
         Near(V(1, 1), square.ProjectToPlane(V(1, 1, 5)));
+
+        // The count is of the points written: four starts and the end, the starts alone in a
+        // buffer of four, none for no lines.
+        var points = new Vector3[5];
+        Assert.Equal(5, square.ToArray(ref points));
+        Near(V(0, 0), points[4]);
+        points = new Vector3[4];
+        Assert.Equal(4, square.ToArray(ref points));
+        Assert.Equal(0, new Polyline().ToArray(ref points));
     }
 
     [Fact]
@@ -81,6 +90,11 @@ public class GeometryTests : System.IDisposable
         Assert.Equal(2f, rect.height, 4);
         Near(V(2, 1), rect.center);
         Assert.Equal(1f, Mathf.Abs(rect.normal.z), 4);
+
+        // A corner off the others' plane is brought onto one plane with the rest.
+        var bent = new Rectangle(V(0, 2), V(4, 2), V(0, 0), V(4, 0, 1));
+        foreach (Vector3 corner in new[] { bent.p2, bent.p3, bent.p4 })
+            Assert.Equal(0f, Vector3.Dot(bent.normal, corner - bent.p1), 4);
     }
 
     [Fact]

@@ -417,9 +417,8 @@ namespace Shapes {
 
 			if (i < buffer.Length && (i-1) >= 0) {
 				buffer[i] = lines[i-1].point2;
+				i++;
 			}
-
-			i++;
 
 			return i;
 		}

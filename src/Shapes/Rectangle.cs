@@ -101,14 +101,8 @@ namespace Shapes {
 			//n = (1,0), m = (-.5,0.5) with normalization (n+m)/2
 			nPoint = _p2 + (_p3-_p2)/2;
 
-			//project to plane
-			_p1 = NormalizeToPlane(_p1);
-			// Corners are projected with the _normal held before it is recomputed below, which in
-			// the constructor is the default zero vector. nPoint, the midpoint of p2 and p3,
-			// anchors the plane.
-			_p2 = NormalizeToPlane(_p2);
-			_p3 = NormalizeToPlane(_p3);
-			_p4 = NormalizeToPlane(_p4);
+			// The normal comes from the corners as given, and the corners are then projected onto
+			// the plane with that normal through nPoint, the midpoint of p2 and p3.
 			Vector3 n1 = VMath.NormalFromTriangle(p1, p2, p3);
 			Vector3 n2 = VMath.NormalFromTriangle(p2, p3, p4);
 			//If the vectors point in opposite directions, so substract
@@ -119,6 +113,12 @@ namespace Shapes {
 			} else {
 				_normal = (n1 + n2).normalized;
 			}
+
+			//project to plane
+			_p1 = NormalizeToPlane(_p1);
+			_p2 = NormalizeToPlane(_p2);
+			_p3 = NormalizeToPlane(_p3);
+			_p4 = NormalizeToPlane(_p4);
 
 			// The mean length of the two opposite sides.
 			_width = ((p1 - p2) + (p3 - p4)).magnitude / 2;
