@@ -51,9 +51,10 @@ public class PersistentData
             {
                 var bf = new BinaryFormatter();
                 bf.Binder = new SaveDataBinder();
-                var file = File.Open(path, FileMode.Open);
-                newData = (PersistentData)bf.Deserialize(file);
-                file.Close();
+                using (var file = File.Open(path, FileMode.Open))
+                {
+                    newData = (PersistentData)bf.Deserialize(file);
+                }
                 Debug.Log("PersistentData:\n" + newData);
             }
             catch (System.Exception ex)
@@ -78,9 +79,10 @@ public class PersistentData
             try
             {
                 var bf = new BinaryFormatter();
-                var file = File.Open(Application.persistentDataPath + filePath, FileMode.Create);
-                bf.Serialize(file, _instance);
-                file.Close();
+                using (var file = File.Open(Application.persistentDataPath + filePath, FileMode.Create))
+                {
+                    bf.Serialize(file, _instance);
+                }
             }
             catch (System.Exception e)
             {
@@ -109,6 +111,8 @@ public class PersistentData
     {
         var path = Application.persistentDataPath + filePath;
         File.Delete(path);
+        // The next instance starts from the defaults, as with no file; the old one saves nothing.
+        _instance = null;
     }
 
     public enum LoginType

@@ -54,8 +54,11 @@ public class PersistenceTests : IDisposable
 
         read.Reset();
         Assert.False(File.Exists(SaveFile));
+        // A commit after the reset does not bring the old values back.
+        read.Commit();
         ForgetInstance();
         Assert.True(PersistentData.instance.firstRun);
+        Assert.Null(PersistentData.instance.username);
     }
 
     [Serializable]
