@@ -87,15 +87,18 @@ public class LineFitter : AdvancedBehaviour {
 			} else {
 				int lastVal = 0;
 				for(int i = 1; i < lines.Count; i++){
+					// A line that ends in the text's own line break needs no other.
 					if(first){
 						first = false;
-					} else {
+					} else if(sb[sb.Length - 1] != '\n') {
 						sb.Append("\n");
 					}
 					sb.Append(text.Substring(lines[i-1].startCharIdx, lines[i].startCharIdx - lines[i-1].startCharIdx));
 					lastVal = lines[i].startCharIdx;
 				}
-				sb.Append("\n");
+				if(sb[sb.Length - 1] != '\n') {
+					sb.Append("\n");
+				}
 				sb.Append(text.Substring(lastVal, text.Length - lastVal));
 			}
 			// The flag is cleared only here, so a FinishFlowing call made before this point is

@@ -19,8 +19,12 @@ public class TextBorderFade : BaseMeshEffect
             // Color addition is unclamped here; negative y darkens, and large y pushes channels
             // above 1.
             temp.color = vertices[i].color + (Color)(Color.white * vertices[i].position.y);
-            vh.SetUIVertex(temp, i);
+            vertices[i] = temp;
         }
+        // The stream holds each triangle's own vertices, more than the mesh's shared ones, so it
+        // replaces the mesh as a whole.
+        vh.Clear();
+        vh.AddUIVertexTriangleStream(vertices);
 
     }
 }

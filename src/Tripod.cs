@@ -33,6 +33,7 @@ public class Tripod : MonoBehaviour
 	private bool click;
 	private bool zoomInOut;
 	private float lastTouchesDistance;
+	private Coroutine following;
 
 	public enum MovementType
 	{
@@ -57,8 +58,12 @@ public class Tripod : MonoBehaviour
 		click = false;
 		zoomInOut = false;
 		lastMousePoint = camera.ScreenToViewportPoint(Input.mousePosition);
-		// Camera following runs in this loop rather than in Update.
-		StartCoroutine(EndOfFrame());
+		// Camera following runs in this loop rather than in Update. Disabling the component does
+		// not stop it, so the loop of an earlier enable is stopped first.
+		if (following != null) {
+			StopCoroutine (following);
+		}
+		following = StartCoroutine(EndOfFrame());
 	}
 
 	private void MoveToOverlook(Vector3 point){
@@ -130,6 +135,8 @@ public class Tripod : MonoBehaviour
 					}
 				} else if (Input.touchCount == 0) {
 					fingerUp = true;
+					// Both pinch fingers may lift in one frame: the next pinch starts afresh.
+					zoomInOut = false;
 				}
 
 			} else {

@@ -39,8 +39,9 @@ public class UpDownMover : MonoBehaviour {
 			this.transform.position = orig + new Vector3 (0, Mathf.Sin (current) * deltaMax, 0);
 			break;
 		case MovementType.Curve:
-			// Keeps the fractional part: 3.25 gives 0.25.
-			float time = current % 1;
+			// Keeps the place within the whole number below: 3.25 gives 0.25 and, running
+			// backward, -0.25 gives 0.75.
+			float time = (current % 1 + 1) % 1;
 			this.transform.position = orig + new Vector3 (0, movementCurve.Evaluate (time), 0);
 			break;
 		}

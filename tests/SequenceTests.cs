@@ -200,6 +200,22 @@ public class SequenceTests
                 Assert.Equal(i == (int)GameController.Instance.currentDayTime, GameSession.Find(lights[i]) != null);
             Assert.Equal(1, GameSession.Find("Square").transform.childCount);
 
+            // The pigeons on a curve run backward: below zero they go on through the curve.
+            Transform pigeons = GameSession.Find("Square").transform.GetChild(0);
+            UpDownMover mover = pigeons.GetComponent<UpDownMover>();
+            mover.movementType = UpDownMover.MovementType.Curve;
+            mover.movementCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+            mover.opposite = true;
+            mover.speed = 40f;
+            game.Run((int)(Time.time / mover.speed / Time.deltaTime) + 3);
+            var heights = new HashSet<float>();
+            for (int i = 0; i < 3; i++)
+            {
+                game.Run(1);
+                heights.Add(pigeons.position.y);
+            }
+            Assert.Equal(3, heights.Count);
+
             game.Click("AirPort");
             WaitForScene(game, "Airport_001");
             game.RunUntil(() => GameSession.Find("Route Light 3") != null, what: "the route's lights");

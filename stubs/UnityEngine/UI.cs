@@ -313,7 +313,9 @@ namespace UnityEngine.UI
             stream.AddRange(vertices);
         }
 
-        public void SetUIVertex(UIVertex vertex, int i) { vertices[i] = vertex; }
+        public void Clear() { vertices.Clear(); }
+
+        public void AddUIVertexTriangleStream(List<UIVertex> stream) { vertices.AddRange(stream); }
     }
 
     /// <summary>A mesh effect; no meshes are built here, so it is not called.</summary>
