@@ -118,6 +118,12 @@ public class GameSceneTests
             Assert.Equal(card, HandCard.name);
             Place(game, card, 4);
             Assert.Equal(1, Table.playerPiles[4].Count);
+
+            // Two loaded eights before the hearts still make a flush with pile 3's ace.
+            foreach (string name in new[] { "8L", "8L", "2H", "5H" })
+                Card.CreateCard(name, Table.playerPiles[3], true);
+            CardGameController.Instance.EvaluatePile(Table.playerPiles[3]);
+            Assert.Contains("Hand Sounds (playing Flush)", Example.Host.Screen());
         }
     }
 

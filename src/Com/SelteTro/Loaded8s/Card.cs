@@ -104,10 +104,10 @@ namespace Com.SelteTro.Loaded8s
             if (!targetPile.AddCard(this))
             {
                 // ...try to fall back if you are not.
-                if (!pile.AddCard(this))
+                if (pile == null || !pile.AddCard(this))
                 {
                     // ...and if you can't fall back yourself...
-                    Debug.LogError("Card.MoveToPileOnBackup: Card " + ToString() + " wasn't able to return to " + pile.ToString() + "after failing to add to " + targetPile.ToString());
+                    Debug.LogError("Card.MoveToPileOnBackup: Card " + ToString() + " wasn't able to return to " + pile + "after failing to add to " + targetPile.ToString());
                     return false;    // ...you are in an ilegal state
                 }
                 return false;       // ...you stay in your original Pile.
@@ -157,7 +157,7 @@ namespace Com.SelteTro.Loaded8s
             if (!targetPile.AddCard(this))
             {
                 // ...try to fall back if you are not.
-                if (pile.AddCard(this))
+                if (pile != null && pile.AddCard(this))
                 {
                     // ...you stay in your original Pile.
                     Debug.Log("Card.MoveToPile: Card " + ToString() + " wasn't able to move to " + targetPile.ToString() + " but was able to return to " + pile.ToString());
@@ -165,14 +165,13 @@ namespace Com.SelteTro.Loaded8s
                 }
 
                 // ...and if you can't fall back yourself...
-                Debug.LogError("Card.MoveToPile: Card " + ToString() + " wasn't able to return to " + pile.ToString() + "after failing to add to " + targetPile.ToString());
+                Debug.LogError("Card.MoveToPile: Card " + ToString() + " wasn't able to return to " + pile + "after failing to add to " + targetPile.ToString());
                 return false;    // ...you are in an ilegal state
             }
 
             transform.parent = targetPile.transform;  // ...set the child template correctly.
-            // MoveToPile runs before pile is reassigned, so it sees a different pile and places
-            // the card at targetPile.Count; since AddCard already added it, that is one slot past
-            // its index.
+            // targetPile.AddCard has already set pile to targetPile, so MoveToPile places the
+            // card at its index in the pile.
             MoveToPile(targetPile, false);      // ...update card's visuals.
             pile = targetPile;      // ...assign the new target pile
 
@@ -323,7 +322,7 @@ namespace Com.SelteTro.Loaded8s
 
         public void ResetRotation()
         {
-            // tempAngle is a quaternion, so its x and z components are not Euler angles.
+            // The card keeps its x and z angles; only the y angle is set.
             var tempAngle = transform.rotation;
 
             float y;
@@ -339,7 +338,7 @@ namespace Com.SelteTro.Loaded8s
             }
 
 
-            transform.eulerAngles = new Vector3(tempAngle.x, y, tempAngle.z);
+            transform.eulerAngles = new Vector3(tempAngle.eulerAngles.x, y, tempAngle.eulerAngles.z);
         }
 
         public override string ToString()

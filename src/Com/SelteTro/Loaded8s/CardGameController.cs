@@ -1013,7 +1013,7 @@ namespace Com.SelteTro.Loaded8s
 
         /// <summary>
         /// Flush test for exactly 5 cards. Loaded cards match any suit, and the reference suit
-        /// comes from card 0 unless it is Loaded, in which case card 1 is used.
+        /// comes from the first card that is not Loaded.
         /// </summary>
         private bool IsFlash(List<Card> cards)
         {
@@ -1033,6 +1033,9 @@ namespace Com.SelteTro.Loaded8s
             }
             for (int i = 1; i < cards.Count; i++)
             {
+                // While the reference is still Loaded, the next card's suit becomes it.
+                if (suit == CardSuit.Loaded)
+                    suit = cards[i].Suit;
                 if (cards[i].Suit != suit && cards[i].Suit != CardSuit.Loaded)
                 {
                     return false;
@@ -1092,8 +1095,8 @@ namespace Com.SelteTro.Loaded8s
         }
 
         /// <summary>
-        /// Plays one local turn. When all player piles are full, the table is rebuilt after 3 s
-        /// instead.
+        /// Plays one local turn. When all player piles are full, a new game begins on a rebuilt
+        /// table after 3 s instead.
         /// </summary>
         public bool SinglePlayerPlayTurn()
         {
@@ -1101,7 +1104,8 @@ namespace Com.SelteTro.Loaded8s
             {
                 StartCoroutine(WaitFor(3, new System.Action(() =>
                 {
-                    guiController.CreateTable();
+                    row = countInRow = holeHandInRow = 0;
+                    BeginGame(turnLength);
                 })));
                 return true;
             }

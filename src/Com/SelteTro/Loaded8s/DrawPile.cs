@@ -116,14 +116,18 @@ namespace Com.SelteTro.Loaded8s
 		public void StartPulsing()
 		{
 			if (CardGameController.Instance.GuiController.table == null)
+			{
 				Debug.LogError("DrawPile.StartPulsing(): Can't start pulsing with no table ready", CardGameController.Instance.GuiController.gameObject);
+				return;
+			}
 
 			Card topCard;
 			if ((topCard = CardGameController.Instance.GuiController.table.playerHandPile.GetTopCard()) == null)
+			{
 				Debug.LogError("DrawPile.StartPulsing(): Can't start pulsing with no table or no cards in the draw pile", gameObject);
+				return;
+			}
 
-			// The logged errors above do not return, so a missing table or an empty hand still
-			// reaches this line with a null reference.
 			basicCardScale = topCard.transform.localScale;
 			pulsationStartTime = Time.time;
 			isTopCardPulsing = true;
@@ -131,17 +135,24 @@ namespace Com.SelteTro.Loaded8s
 
 		public void StopPulsing()
 		{
+			// Cleared first, so pulsing stops even with no table or no card left in the hand.
+			isTopCardPulsing = false;
 			if (CardGameController.Instance.GuiController.table == null)
+			{
 				Debug.LogError("DrawPile.StartPulsing(): Can't start pulsing with no table ready", CardGameController.Instance.GuiController.gameObject);
+				return;
+			}
 
 			Card topCard;
 			if ((topCard = CardGameController.Instance.GuiController.table.playerHandPile.GetTopCard()) == null)
+			{
 				Debug.LogError("DrawPile.StartPulsing(): Can't start pulsing with no table or no cards in the draw pile", gameObject);
+				return;
+			}
 
 			// Restores the scale saved by StartPulsing; it only matches if the same card is still
 			// on top of the hand.
 			topCard.transform.localScale = basicCardScale;
-			isTopCardPulsing = false;
 		}
 
 		/// <summary>

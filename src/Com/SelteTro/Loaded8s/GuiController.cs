@@ -590,7 +590,7 @@ namespace Com.SelteTro.Loaded8s
                                 card.cardFront.GetComponent<SpriteRenderer>().flipX = false;
                             }
 
-                            card.transform.eulerAngles = new Vector3(currentQuaternion.x, newRotation, currentQuaternion.z);
+                            card.transform.eulerAngles = new Vector3(currentQuaternion.eulerAngles.x, newRotation, currentQuaternion.eulerAngles.z);
                         }
                     }
                 }

@@ -185,15 +185,15 @@ namespace Com.SelteTro.Loaded8s
         }
 
         /// <summary>
-        /// The copies are destroyed by RemoveAllCards before they are re-added, so the pile ends up
-        /// holding destroyed Card references.
+        /// Takes the cards out, keeping their game objects, and puts them back in random order.
         /// </summary>
         public void Shuffle()
         {
             List<Card> shuffled = new List<Card>(this.cards);
 
-            // This removes the cards from this pile and destroys their game objects
-            this.RemoveAllCards();
+            // This removes the cards from this pile without destroying their game objects
+            while (this.Count > 0)
+                this.RemoveCard(this.GetTopCard());
 
             // This adds the cards back to this pile in random order
             while (shuffled.Count > 0)
@@ -201,7 +201,7 @@ namespace Com.SelteTro.Loaded8s
                 // The int overload of Range excludes the max, which gives an index from 0 to
                 // Count-1.
                 int pickFromCards = UnityEngine.Random.Range(0, shuffled.Count);
-                this.AddCard(shuffled[pickFromCards]);
+                shuffled[pickFromCards].AddToPile(this);
                 shuffled.RemoveAt(pickFromCards);
             }
         }
