@@ -195,9 +195,8 @@ namespace Com.SelteTro.Loaded8s.GameTable
                     else if(card.name == "00")
                     {
                         card.me.sprite = currentBack.full;
-                        // Unlike CreateCard, which hides it, this turns the 00 card's cover
-                        // visible.
-                        card.cover.color = Color.white;
+                        // As in CreateCard, the 00 card's cover stays clear over the full back.
+                        card.cover.color = Color.clear;
                     }
                 }
             }

@@ -13,8 +13,7 @@ namespace Com.SelteTro.Loaded8s.GameTable
     public class Pile : MonoBehaviour, IPointerClickHandler
     {
         /// <summary>
-        /// Shared by all piles. Update and OnEnable both add without a membership check, so the
-        /// same pile can appear more than once.
+        /// Shared by all piles. Update adds a pile only when OnEnable has not added it already.
         /// </summary>
         public static List<Pile> currentlyInteractable = new List<Pile>();
         private static Dictionary<Card, Pile> cardPileRef = new Dictionary<Card, Pile>();
@@ -81,9 +80,10 @@ namespace Com.SelteTro.Loaded8s.GameTable
             myRect = transform as RectTransform;
             knowInteractable = interactable;
             InteractableChanged();
-            // The list is created in Start. Calling PlaceCard before Start has run would hit a
-            // null list.
-            cardsInPile = new List<Card>();
+            // The list is created in Start unless it is already there, so cards set in the
+            // inspector or placed before Start stay in the pile.
+            if (cardsInPile == null)
+                cardsInPile = new List<Card>();
         }
 
         // Update is called once per frame
@@ -92,9 +92,9 @@ namespace Com.SelteTro.Loaded8s.GameTable
             if (knowInteractable != interactable)
             {
                 knowInteractable = interactable;
-                if (interactable)
+                if (interactable && !currentlyInteractable.Contains(this))
                     currentlyInteractable.Add(this);
-                else
+                else if (!interactable)
                     currentlyInteractable.Remove(this);
                 InteractableChanged();
             }
@@ -152,8 +152,7 @@ namespace Com.SelteTro.Loaded8s.GameTable
             Vector3 position = placementOffset * (cardsInPile.Count - 1);
             card.MoveToPosition(position);
             ChangeEyeCatcherPosition();
-            // The flip counters are recounted from scratch. RemoveCard does not recount, so the
-            // old pile's counts stay stale until its next add or flip.
+            // The flip counters are recounted from scratch, as RemoveCard does for the old pile.
             UpdateFlipCounters();
 
             // Fired last, after the position and counters are updated, so listeners see the pile's
@@ -181,6 +180,7 @@ namespace Com.SelteTro.Loaded8s.GameTable
             card.onCardClicked -= CardOnMeClicked;
             card.onFlipStateChanged -= CardFlipStateChagned;
             ChangeEyeCatcherPosition();
+            UpdateFlipCounters();
         }
 
         //On a card clicked implementation
@@ -204,15 +204,17 @@ namespace Com.SelteTro.Loaded8s.GameTable
         }
 
         /// <summary>
-        /// Destroys the card objects but leaves their entries in the static cardPileRef map.
+        /// Destroys the card objects, drops them from the static cardPileRef map and recounts.
         /// </summary>
         public void Reset()
         {
             while (cardsInPile.Count > 0)
             {
                 Destroy(cardsInPile[0].gameObject);
+                cardPileRef.Remove(cardsInPile[0]);
                 cardsInPile.RemoveAt(0);
             }
+            UpdateFlipCounters();
         }
 
         private void InteractableChanged()

@@ -60,19 +60,21 @@ namespace Com.SelteTro.Loaded8s.GameTable {
 		}
 
 		/// <summary>
-		/// Unsubscribes only onPileClicked. The onCardPlaced and hand-flip handlers added in
-		/// OnEnable stay attached, so each re-enable adds another copy of them.
+		/// Unsubscribes every handler added in OnEnable, so a re-enable adds each only once.
 		/// </summary>
 		private void OnDisable()
 		{
 			foreach (Pile pile in playerPiles)
 			{
 				pile.onPileClicked -= PlayerPileClicked;
+				pile.onCardPlaced -= PlayerCardPlaced;
 			}
 			foreach (Pile pile in opponentPiles)
 			{
 				pile.onPileClicked -= OpponentPileClicked;
+				pile.onCardPlaced -= OpponentCardPlaced;
 			}
+			handPile.onCardFlipped -= HandPileFlipped;
 		}
 
 		private void PlayerPileClicked(Pile pile)
