@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using Com.SelteTro.Loaded8s;
 using SmartLocalization;
 using UnityEngine;
@@ -42,6 +45,12 @@ public class GameSceneTests
     }
 
     static string MessageText { get { return GameSession.Find("Tutorial Text").GetComponent<UnityEngine.UI.Text>().text; } }
+
+    /// <summary>A private field of the object, as the scripts hold it.</summary>
+    static object Field<T>(T o, string name)
+    {
+        return typeof(T).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+    }
 
     [Fact]
     public void TheTutorialGuidesTheFixedDeckToItsEndAndASecondVisitCanSkipIt()
@@ -146,13 +155,24 @@ public class GameSceneTests
             game.server.TablePace = 0.05;
             Example.Scenes.GameScene.OpenFromHost("match");
             EndGameScreen end = null;
-            while (true)
+            for (bool dropped = false; ; dropped = true)
             {
                 game.RunUntil(() => HandCard != null || (end = Object.FindObjectOfType<EndGameScreen>()) != null && end.dui.gameObject.activeSelf, 60f, "a card or the end");
                 if (HandCard == null) break;
                 // The server's options light the piles that may take the card.
                 int pile = System.Array.FindIndex(Table.playerPiles, p => p.glowy.activeSelf);
                 Drag(game, HandCard.name, "PlayerPile" + pile);
+                if (!dropped)
+                {
+                    // The connection drops while the server's answer to the move waits for the next
+                    // frame, so its acknowledgement is lost. The answer comes again on the reconnect
+                    // and is acknowledged at once: the server does not wait out its ack time.
+                    Thread.Sleep(300);
+                    game.server.DropTableConnections();
+                    Thread.Sleep(100);
+                    game.RunUntil(() => HandCard != null, 3f, "the next card");
+                    continue;
+                }
                 game.RunUntil(() => HandCard == null);
             }
             Assert.All(Table.playerPiles, p => Assert.Equal(5, p.Count));
@@ -178,6 +198,18 @@ public class GameSceneTests
             NetworkController.instance.Reconnect(r => room = r);
             game.RunUntil(() => room != null);
             Assert.NotEqual(ErrorType.ALL_FINE, room.error);
+
+            // A table server that cannot be reached: the reconnects give up, the last connection is
+            // closed and its send thread ends.
+            game.Restart();
+            Example.Scenes.GameScene.OpenFromHost("match");
+            game.RunUntil(() => HandCard != null, what: "a new match's card");
+            game.server.TableOffline = true;
+            string failed = LanguageManager.Instance.GetTextValue("failed-connect");
+            game.RunUntil(() => GameSession.Find("Message Text") != null && GameSession.Find("Message Text").GetComponent<UnityEngine.UI.Text>().text == failed, what: "failed-connect");
+            ClientSocket client = (ClientSocket)Field(LocalNetworkController.instance, "socket");
+            Assert.Throws<ObjectDisposedException>(() => ((Socket)Field(client, "socket")).Available);
+            Assert.True(((Thread)Field(client, "sendThread")).Join(2000));
         }
     }
 }

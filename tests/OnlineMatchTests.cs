@@ -189,6 +189,12 @@ public class OnlineMatchTests
 
     static string Shown(string name) { return GameSession.Find(name).GetComponent<Text>().text; }
 
+    /// <summary>A private field of the object, as the scripts hold it.</summary>
+    static object Field<T>(T o, string name)
+    {
+        return typeof(T).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+    }
+
     [Fact]
     public void AReturningPlayerPlaysAtTheVenuesTablesAndTheMatchThatReachesALevelShowsThePopup()
     {
@@ -325,12 +331,16 @@ public class OnlineMatchTests
             game.Click("Ambiguous Button");
             BackAtLastLocation(game);
 
-            // A table server that cannot be reached: the reconnects give up.
+            // A table server that cannot be reached: the reconnects give up, the last connection is
+            // closed and its send thread ends.
             game.Click("Table Button");
             WaitForTable(game);
             MyCard(game);
             game.server.TableOffline = true;
             Message(game, "failed-connect");
+            ClientSocket client = (ClientSocket)Field(Object.FindObjectOfType<ClientServerProtocol>(), "socket");
+            Assert.Throws<ObjectDisposedException>(() => ((Socket)Field(client, "socket")).Available);
+            Assert.True(((Thread)Field(client, "sendThread")).Join(2000));
             game.Click("Ambiguous Button");
             BackAtLastLocation(game);
         }

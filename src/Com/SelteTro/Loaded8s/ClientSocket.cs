@@ -275,6 +275,9 @@ namespace Com.SelteTro.Loaded8s
                     }
                     catch (System.Exception ex)
                     {
+                        // Once the last address fails too, the catch below logs it and retries.
+                        if (i == hostInfo.AddressList.Length - 1)
+                            throw;
                         if (printErrors)
                             Log(ex);
                     }
@@ -350,13 +353,15 @@ namespace Com.SelteTro.Loaded8s
             if (printLogs)
                 Log(LogType.Log, "Killing ClientSocket");
 
-            // Close runs only while not yet disconnected; the workers see _disconnected and leave
-            // their loops.
-            if (!_disconnected)
+            // The socket is closed even when the server or a ping timeout already ended the
+            // connection; the workers see _disconnected and leave their loops, the send thread
+            // woken from its wait.
+            if (socket != null)
                 socket.Close();
 
             _disconnected = true;
             _connected = false;
+            newMessages.Set();
 
         }
 
@@ -368,19 +373,13 @@ namespace Com.SelteTro.Loaded8s
         /// <param name="args"></param>
         public void Send(Command command, Action callback, params object[] args)
         {
-            // Serialising and queueing run on a short-lived thread, so the caller returns at once
-            // and the order of two quick Sends is not guaranteed.
-            new Thread(() =>
+            // Queued on the caller's thread, so messages go out in the order of the Sends.
+            string msg = Jsonify(command, args);
+            lock (outgoing)
             {
-                string msg = Jsonify(command, args);
-                lock (outgoing)
-                {
-                    outgoing.Add(new OutgoingBlock(msg, callback));
-                    // Set under the same lock as the Add so the send thread cannot Reset between
-                    // the Add and the signal and miss it.
-                    newMessages.Set();
-                }
-            }).Start();
+                outgoing.Add(new OutgoingBlock(msg, callback));
+                newMessages.Set();
+            }
         }
 
         #region private handling methods
@@ -502,12 +501,11 @@ namespace Com.SelteTro.Loaded8s
                     }
                     else
                     {
-                        // Reset comes before the wait so an earlier signal does not wake an empty
-                        // loop; a Send landing between the empty check and this Reset is only
-                        // picked up by the next signal.
-                        newMessages.Reset();
                         newMessages.WaitOne();
                     }
+                    // Reset before the loop checks _disconnected and the queue again, so a Send or
+                    // Kill that signals after this wakes the next wait.
+                    newMessages.Reset();
                 }
             }
             catch (System.Exception e)
@@ -530,6 +528,10 @@ namespace Com.SelteTro.Loaded8s
             //the content of the response
             string responseContent = string.Empty;
 
+            // Keeps the bytes of a character that a read splits until the next read completes it.
+            Decoder decoder = Encoding.UTF8.GetDecoder();
+            char[] chars = new char[Encoding.UTF8.GetMaxCharCount(bufferSize)];
+
             //to leave this loop... as normally there are no disconnections, this is the only way to do so
             while (!_disconnected)
             {
@@ -550,7 +552,7 @@ namespace Com.SelteTro.Loaded8s
                             bytesRead = socket.Receive(recieveBuffer);
 
                             //reading the recieved text
-                            responseContent += Encoding.UTF8.GetString(recieveBuffer, 0, bytesRead);
+                            responseContent += new string(chars, 0, decoder.GetChars(recieveBuffer, 0, bytesRead, chars, 0));
 
                             //if the response contains the EOF text, then directly after doing actions on the stream, reset it
                             if (responseContent.EndsWith(eof))

@@ -99,11 +99,13 @@ namespace Com.SelteTro.Loaded8s
 
         private void Update()
         {
-            if (this.socket != null)
+            // Read once: a send callback on the socket's thread may null the field during Update.
+            ClientSocket socket = this.socket;
+            if (socket != null)
             {
-                if (this.socket.connected)
+                if (socket.connected)
                 {
-                    SocketMessage msg = this.socket.RetrieveMessage();
+                    SocketMessage msg = socket.RetrieveMessage();
                     if (msg != null)
                     {
                         this.ProccessCommand(msg);
@@ -111,7 +113,7 @@ namespace Com.SelteTro.Loaded8s
 
                     // reconnectPending stops a new retry from being scheduled on every frame while
                     // the half-second wait is still running.
-                    if (this.socket.disconnected && !this.reconnectPending)
+                    if (socket.disconnected && !this.reconnectPending)
                     {
                         Debug.LogError("Disconnected from server, attempting reconnect");
                         this.reconnectPending = true;
@@ -120,7 +122,7 @@ namespace Com.SelteTro.Loaded8s
                         // no further retries follow.
                         if (reconnectCounter > 5)
                         {
-                            this.socket.Kill();
+                            socket.Kill();
                             MessageController.OKBox("failed-connect", () =>
                             {
                                 GameController.Instance.networkController.GetUserData((userRes) =>
@@ -147,7 +149,7 @@ namespace Com.SelteTro.Loaded8s
                     }
                 }
                 // Socket logs are read here so that Unity's Debug calls run on the main thread.
-                ClientSocket.LogModel[] logs = this.socket.RetreiveLogs();
+                ClientSocket.LogModel[] logs = socket.RetreiveLogs();
                 if (logs != null)
                 {
                     for (int i = 0; i < logs.Length; i++)
@@ -291,10 +293,11 @@ namespace Com.SelteTro.Loaded8s
         {
             // Any message counts as proof the link works, so the failed-retry count starts over.
             this.reconnectCounter = 0;
-            // A command identical to the previous one is ignored and not acknowledged, so two
-            // different commands of the same type can never arrive back to back.
+            // A repeat of the previous command is the server's resend of a message whose
+            // acknowledgement it did not get: it is acknowledged again, not handled twice.
             if (this.lastCommand == msg.command)
             {
+                this.SendData(msg.command, null);
                 return;
             }
 

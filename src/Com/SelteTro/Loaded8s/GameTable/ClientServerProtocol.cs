@@ -44,6 +44,8 @@ namespace Com.SelteTro.Loaded8s.GameTable
 
         private void Update()
         {
+            // Read once: a send callback on the socket's thread may null the field during Update.
+            ClientSocket socket = this.socket;
             if (socket != null)
             {
                 if (socket.connected)
@@ -74,9 +76,9 @@ namespace Com.SelteTro.Loaded8s.GameTable
                             StartCoroutine(VCo.WaitFor(.5f, () =>
                             {
                                 //Something could have gone wrong while we where waiting
-                                if (socket != null)
+                                if (this.socket != null)
                                 {
-                                    socket.Connect(new NetworkMessage(Command.Reconnect, new SingleParameter<string>(gameToken)));
+                                    this.socket.Connect(new NetworkMessage(Command.Reconnect, new SingleParameter<string>(gameToken)));
                                     reconnectCounter++;
                                 }
                                 reconnectPending = false;

@@ -124,17 +124,14 @@ namespace Com.SelteTro.Loaded8s.GameTable
 
         public void Send(NetworkMessage msg, Action callback = null)
         {
-            // A short-lived thread does the enqueue, so the caller never waits on the outgoing
-            // lock.
-            new Thread(new ThreadStart(() =>
+            // The enqueue runs on the caller's thread, so messages go out in the order of the
+            // Sends.
+            lock (outgoing)
             {
-                lock (outgoing)
-                {
-                    outgoing.Add(new OutgoingBlock(msg, callback));
-                    // Signal that item was added.
-                    newMessages.Set();
-                }
-            })).Start();
+                outgoing.Add(new OutgoingBlock(msg, callback));
+                // Signal that item was added.
+                newMessages.Set();
+            }
         }
 
         public NetworkMessage RetrieveMessage()
@@ -185,13 +182,15 @@ namespace Com.SelteTro.Loaded8s.GameTable
             {
                 Log(LogType.Log, "Killing ClientSocket");
             }
-            //Close the socket if it is still open
-            if (!_disconnected && socket != null)
+            //Close the socket, also when the server or a ping timeout already ended the connection
+            if (socket != null)
             {
                 socket.Close();
             }
             _disconnected = true;
             _connected = false;
+            // Wakes the send thread from its wait, so it sees _disconnected and ends.
+            newMessages.Set();
         }
 
         //private methods
@@ -253,6 +252,11 @@ namespace Com.SelteTro.Loaded8s.GameTable
                     }
                     catch (Exception e)
                     {
+                        // Once the last address fails too, the catch below logs it and retries.
+                        if (i == ipHost.AddressList.Length - 1)
+                        {
+                            throw;
+                        }
                         if (printErrors)
                         {
                             Log(e);
@@ -401,11 +405,11 @@ namespace Com.SelteTro.Loaded8s.GameTable
                     }
                     else
                     {
-                        // The event is reset before waiting, so a Set that comes between the empty
-                        // check and the Reset can be missed until the next Send.
-                        newMessages.Reset();
                         newMessages.WaitOne();
                     }
+                    // The event is reset before the loop checks _disconnected and the queue again,
+                    // so a Send or Kill that signals after the Reset wakes the next wait.
+                    newMessages.Reset();
                 }
             }
             catch (Exception e)
@@ -419,6 +423,9 @@ namespace Com.SelteTro.Loaded8s.GameTable
             Byte[] bytes = new Byte[bufferSize];
             int BytesRecv;
             String bufferString = string.Empty;
+            // Keeps the bytes of a character that a read splits until the next read completes it.
+            Decoder decoder = Encoding.UTF8.GetDecoder();
+            char[] chars = new char[Encoding.UTF8.GetMaxCharCount(bufferSize)];
 
             while (!_disconnected)
             {
@@ -435,7 +442,7 @@ namespace Com.SelteTro.Loaded8s.GameTable
                         else
                         {
                             BytesRecv = socket.Receive(bytes);
-                            bufferString += Encoding.UTF8.GetString(bytes, 0, BytesRecv);
+                            bufferString += new string(chars, 0, decoder.GetChars(bytes, 0, BytesRecv, chars, 0));
                             // Messages are split out only when the buffer ends on the terminator.
                             // A read that ends in the middle of a message keeps everything
                             // buffered until a later read completes it.
