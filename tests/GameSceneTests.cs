@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using Com.SelteTro.Loaded8s;
 using SmartLocalization;
@@ -45,12 +44,6 @@ public class GameSceneTests
     }
 
     static string MessageText { get { return GameSession.Find("Tutorial Text").GetComponent<UnityEngine.UI.Text>().text; } }
-
-    /// <summary>A private field of the object, as the scripts hold it.</summary>
-    static object Field<T>(T o, string name)
-    {
-        return typeof(T).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-    }
 
     [Fact]
     public void TheTutorialGuidesTheFixedDeckToItsEndAndASecondVisitCanSkipIt()
@@ -213,9 +206,9 @@ public class GameSceneTests
             game.server.TableOffline = true;
             string failed = LanguageManager.Instance.GetTextValue("failed-connect");
             game.RunUntil(() => GameSession.Find("Message Text") != null && GameSession.Find("Message Text").GetComponent<UnityEngine.UI.Text>().text == failed, what: "failed-connect");
-            ClientSocket client = (ClientSocket)Field(LocalNetworkController.instance, "socket");
-            Assert.Throws<ObjectDisposedException>(() => ((Socket)Field(client, "socket")).Available);
-            Assert.True(((Thread)Field(client, "sendThread")).Join(2000));
+            ClientSocket client = (ClientSocket)GameSession.Field(LocalNetworkController.instance, "socket");
+            Assert.Throws<ObjectDisposedException>(() => ((Socket)GameSession.Field(client, "socket")).Available);
+            Assert.True(((Thread)GameSession.Field(client, "sendThread")).Join(2000));
         }
     }
 }

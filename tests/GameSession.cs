@@ -61,6 +61,12 @@ public sealed class GameSession : IDisposable
 
     public static GameObject Find(string name) { return Example.Host.Find(name); }
 
+    /// <summary>A private field of the object, as the scripts hold it.</summary>
+    public static object Field<T>(T o, string name)
+    {
+        return typeof(T).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+    }
+
     /// <summary>A click on the active object of that name, as the host's "click" does.</summary>
     public void Click(string name)
     {

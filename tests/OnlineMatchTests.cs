@@ -189,12 +189,6 @@ public class OnlineMatchTests
 
     static string Shown(string name) { return GameSession.Find(name).GetComponent<Text>().text; }
 
-    /// <summary>A private field of the object, as the scripts hold it.</summary>
-    static object Field<T>(T o, string name)
-    {
-        return typeof(T).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-    }
-
     [Fact]
     public void AReturningPlayerPlaysAtTheVenuesTablesAndTheMatchThatReachesALevelShowsThePopup()
     {
@@ -338,9 +332,9 @@ public class OnlineMatchTests
             MyCard(game);
             game.server.TableOffline = true;
             Message(game, "failed-connect");
-            ClientSocket client = (ClientSocket)Field(Object.FindObjectOfType<ClientServerProtocol>(), "socket");
-            Assert.Throws<ObjectDisposedException>(() => ((Socket)Field(client, "socket")).Available);
-            Assert.True(((Thread)Field(client, "sendThread")).Join(2000));
+            ClientSocket client = (ClientSocket)GameSession.Field(Object.FindObjectOfType<ClientServerProtocol>(), "socket");
+            Assert.Throws<ObjectDisposedException>(() => ((Socket)GameSession.Field(client, "socket")).Available);
+            Assert.True(((Thread)GameSession.Field(client, "sendThread")).Join(2000));
             game.Click("Ambiguous Button");
             BackAtLastLocation(game);
         }

@@ -40,12 +40,7 @@ public class TeamsTests
             Assert.Equal(5200, TeamGlobalController.Instance.GetTeamData(1).points);
             Assert.Equal(4, TeamGlobalController.Instance.GetTeamData(4).rank);
 
-            game.Run(15);
-            game.Click("Join Team Button");
-            Message(game, "join-team");
-            Answer(game, "Positive Button");
-            game.RunUntil(() => Text("Message Text") == LanguageManager.Instance.GetTextValue("join-team-succeed") + " " + TeamGlobalController.Instance.GetTeamData(2).name, what: "the welcome");
-            Assert.Equal(2, Get(me, "teamId"));
+            Join(game, me, 2);
             Assert.Equal(25, Get(me, "juicePoints"));
             Answer(game, "Ambiguous Button");
             game.RunUntil(() => Text("Member Name") == "Tester", what: "the top members");
@@ -59,12 +54,7 @@ public class TeamsTests
             game.Run(15);
             game.host.Run("drag Wolves Sharks");
             game.RunUntil(() => Text("Team Rank Text") == "Rank\n4", what: "the fourth team's rank");
-            game.Run(15);
-            game.Click("Join Team Button");
-            Message(game, "join-team");
-            Answer(game, "Positive Button");
-            game.RunUntil(() => Text("Message Text") == LanguageManager.Instance.GetTextValue("join-team-succeed") + " " + TeamGlobalController.Instance.GetTeamData(4).name, what: "the second welcome");
-            Assert.Equal(4, Get(me, "teamId"));
+            Join(game, me, 4);
             Answer(game, "Ambiguous Button");
             game.RunUntil(() => GameSession.Find("Choose Team") == null, what: "the new team's details");
             Assert.Equal("4", Text("Detailed Team Rank"));
@@ -278,6 +268,17 @@ public class TeamsTests
     static object Get(object account, string field)
     {
         return account.GetType().GetField(field).GetValue(account);
+    }
+
+    /// <summary>Joins the team in the middle of the carousel and waits for its welcome.</summary>
+    static void Join(GameSession game, object me, int team)
+    {
+        game.Run(15);
+        game.Click("Join Team Button");
+        Message(game, "join-team");
+        Answer(game, "Positive Button");
+        game.RunUntil(() => Text("Message Text") == LanguageManager.Instance.GetTextValue("join-team-succeed") + " " + TeamGlobalController.Instance.GetTeamData(team).name, what: "the welcome to team " + team);
+        Assert.Equal(team, Get(me, "teamId"));
     }
 
     static void WaitForScene(GameSession game, string scene)
