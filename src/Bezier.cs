@@ -75,19 +75,19 @@ public class Bezier {
 	/// weights are 1/8, 3/8, 3/8 and 1/8.
 	/// </summary>
 	private Vector3 Cubic(Vector3 s, Vector3 c1, Vector3 c2, Vector3 e, float t){
-		float G = t*t;
-		float Y = G*t;
-		float F = 1-t;
-		float R = F*F;
-		float Q = R*F;
-		return s*Q+3*c1*R*t+3*c2*F*G+e*Y;
+		float tt = t*t;
+		float ttt = tt*t;
+		float u = 1-t;
+		float uu = u*u;
+		float uuu = uu*u;
+		return s*uuu+3*c1*uu*t+3*c2*u*tt+e*ttt;
 	}
 
 	private Vector3 Quadratic(Vector3 s, Vector3 c, Vector3 e, float t){
-		float yeah = t*t;
-		float o = 1-t;
-		float d = o*o;
-		return s*d+2*c*o*t+e*yeah;
+		float tt = t*t;
+		float u = 1-t;
+		float uu = u*u;
+		return s*uu+2*c*u*t+e*tt;
 	}
 
 	/// <summary>
@@ -95,9 +95,9 @@ public class Bezier {
 	/// normalized cross product.
 	/// </summary>
 	private Vector3 CalcR(float t, Vector3 tangent){
-		Vector3 v2 = Vector3.Lerp(6 * control2 - 12 * control1 + 6 * start, 6 * end - 12 * control2 + 6 *control1, t);
-		Vector3 v3 = tangent + v2;
-		return new Vector3((v3.y * tangent.z) - (v3.z * tangent.y), (v3.z * tangent.x) - (v3.x * tangent.z), (v3.x * tangent.y) - (v3.y * tangent.x)).normalized;
+		Vector3 secondDerivative = Vector3.Lerp(6 * control2 - 12 * control1 + 6 * start, 6 * end - 12 * control2 + 6 *control1, t);
+		Vector3 sum = tangent + secondDerivative;
+		return new Vector3((sum.y * tangent.z) - (sum.z * tangent.y), (sum.z * tangent.x) - (sum.x * tangent.z), (sum.x * tangent.y) - (sum.y * tangent.x)).normalized;
 	}
 
 	private Vector3 CalcNormal(float t, Vector3 tan, Vector3 r){
@@ -112,15 +112,15 @@ public class Bezier {
 	/// Splits at t by de Casteljau into two cubics that share the point GetPoint(t).
 	/// </summary>
 	public Bezier[] Split(float t){
-		float t2 = t*t, t1 = 1-t, t3 = t1 * t1;
+		float tt = t*t, u = 1-t, uu = u * u;
 		Bezier[] beziers = new Bezier[]{new Bezier(), new Bezier()};
 		beziers[0].start = start;
-		beziers[0].control1 = t*control1+t1*start;
-		beziers[0].control2 = (t2 * control2) + 2 * t * t1 * control1 + t3 * start;
+		beziers[0].control1 = t*control1+u*start;
+		beziers[0].control2 = (tt * control2) + 2 * t * u * control1 + uu * start;
 		beziers[0].end = GetPoint(t);
 		beziers[1].start = beziers[0].end;
-		beziers[1].control1 = (t2 * end) + 2 * t * t1* control2 + t3 * control1;
-		beziers[1].control2 = t * end + t1 * control2;
+		beziers[1].control1 = (tt * end) + 2 * t * u* control2 + uu * control1;
+		beziers[1].control2 = t * end + u * control2;
 		beziers[1].end = end;
 		return beziers;
 	}
