@@ -21,8 +21,7 @@ public static class SimpleTokenizer  {
 				strings.Add(matchesc[i].Value);
 			}
 		}
-		string[] roman = strings.ToArray();
-		return roman;
+		return strings.ToArray();
 	}
 
 	/// <summary>
@@ -30,7 +29,7 @@ public static class SimpleTokenizer  {
 	/// exceptions propagate.
 	/// </summary>
 	public static T[] Tokenize <T> (string rule, string stream, Converter<string, T> converter, RegexOptions options = RegexOptions.None) {
-		List<T> roman = new List<T>();
+		List<T> tokens = new List<T>();
 		
 		//We have to surround the rule with () so we use groups to compare with.
 		var regex = new Regex(@"("+rule+")", options);
@@ -40,11 +39,11 @@ public static class SimpleTokenizer  {
 			if (!string.IsNullOrEmpty(matchesc[i].Groups[1].Value)) {
 				// We need all the information in the first group //
 				// (.+)() //
-				roman.Add(converter(matchesc[i].Value));
+				tokens.Add(converter(matchesc[i].Value));
 			}
 		}
 
-		return roman.ToArray();
+		return tokens.ToArray();
 	}
 
 }
