@@ -437,8 +437,8 @@ namespace Serialization
 			// indent changes on each brace before later characters are read.
 			var result =
 				from ch in json
-				let qts = (ch == '"') ? quoteCount++ : quoteCount
-				let lineBreak = ch == ',' && qts % 2 == 0 ? ch + Environment.NewLine + string.Concat(Enumerable.Repeat(INDENT_STRING, indent)) : null
+				let quotes = (ch == '"') ? quoteCount++ : quoteCount
+				let lineBreak = ch == ',' && quotes % 2 == 0 ? ch + Environment.NewLine + string.Concat(Enumerable.Repeat(INDENT_STRING, indent)) : null
 				let openChar = ch == '{' || ch == '[' ? ch + Environment.NewLine + string.Concat(Enumerable.Repeat(INDENT_STRING, ++indent)) : ch.ToString()
 				let closeChar = ch == '}' || ch == ']' ? Environment.NewLine + string.Concat(Enumerable.Repeat(INDENT_STRING, --indent)) + ch : ch.ToString()
 				select lineBreak == null
@@ -469,9 +469,9 @@ namespace Serialization
                 char c = str[i];
                 if (!isSpecialChar && !isQuoteActive)
                 {
-                    if (c == '[' || c == '{'  )             { changes.Add(new[] { i, 1,  0, 4*++indent }); }
-                    else if (c == ',')                      { changes.Add(new[] { i, 1,  0, 4*indent }); }
-                    else if (c == ']' || c == '}' )         { changes.Add(new[] { i,-1,  4*--indent, 0 }); }
+                    if (c == '[' || c == '{'  )             { changes.Add(new[] { i, 1,  0, INDENT_SIZE*++indent }); }
+                    else if (c == ',')                      { changes.Add(new[] { i, 1,  0, INDENT_SIZE*indent }); }
+                    else if (c == ']' || c == '}' )         { changes.Add(new[] { i,-1,  INDENT_SIZE*--indent, 0 }); }
                     else if (c == ':')                      { changes.Add(new[] { i, 0,  1, 1 });     }
                 }
 
@@ -488,7 +488,7 @@ namespace Serialization
                 foreach (var change in changes)
                 {
                     int i = change[0];
-                    int lineModAmount = change[2];
+                    int spacesBefore = change[2];
                     int indentAmount = change[3];
                     bool negLineChange = change[1] == -1;
                     bool posLineChange = change[1] == 1;
@@ -501,9 +501,9 @@ namespace Serialization
                     {
                         newStr.AppendLine();
                     }
-                    if (lineModAmount > 0)
+                    if (spacesBefore > 0)
                     {
-                        newStr.Append(new string(' ', lineModAmount));
+                        newStr.Append(new string(' ', spacesBefore));
                     }
 
                     newStr.Append(str[i]);
