@@ -18,7 +18,7 @@ public class TextBorderFade : BaseMeshEffect
             var temp = vertices[i];
             // Color addition is unclamped here; negative y darkens, and large y pushes channels
             // above 1.
-            temp.color = vertices[i].color + (Color)(Color.white * vertices[i].position.y);
+            temp.color = vertices[i].color + Color.white * vertices[i].position.y;
             vertices[i] = temp;
         }
         // The stream holds each triangle's own vertices, more than the mesh's shared ones, so it
