@@ -146,9 +146,7 @@ public class AdvancedBehaviour : MonoBehaviour{
 		public CoroutineWrapper(IEnumerator r){
 			routine = r;
 			semaphore = null;
-			System.Type name = this.routine.GetType ();
-			string nameString = name.FullName;
-			hash = nameString.GetHashCode ();
+			hash = this.routine.GetType ().FullName.GetHashCode ();
 		}
 		
 		/// <summary>

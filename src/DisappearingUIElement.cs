@@ -174,8 +174,7 @@ public class DisappearingUIElement : SmartUIElement {
 			// by 0.25, wrapping within 0 to 1.
 			blinkTime += Time.deltaTime/blinkInterval;
 			blinkTime %= 1f;
-			float alphaState = blinkCurve.Evaluate(blinkTime);
-			group.alpha = alphaState;
+			group.alpha = blinkCurve.Evaluate(blinkTime);
 		}
 	}
 

@@ -143,8 +143,7 @@ public class ScrollingSelector : AdvancedBehaviour, IBeginDragHandler, IEndDragH
 			// Moves the content so that the selected item's x sits at half the content width,
 			// easing by deltaTime * 10 per frame.
 			float val = Mathf.Lerp(rTrans.anchoredPosition.x, (rTrans.rect.width / 2f) - currentlySelected.anchoredPosition.x, Time.deltaTime * 10f);
-			Vector2 to = new Vector2(val, rTrans.anchoredPosition.y);
-			rTrans.anchoredPosition = to;
+			rTrans.anchoredPosition = new Vector2(val, rTrans.anchoredPosition.y);
 		}
 	}
 

@@ -28,8 +28,7 @@ public class ShapeBinder : MonoBehaviour {
 			if(!polygon.OnLine(subject.position)){
 				List<Vector3> intersections = polygon.Intersect(new Line(subject.position, new Vector3(2000000000f, subject.position.y, 2000000000f)), 0f);
 				if(intersections.Count % 2 == 0){
-					Vector3 to = polygon.ProjectToNearest(subject.position);
-					subject.position = to;
+					subject.position = polygon.ProjectToNearest(subject.position);
 				}
 			}
 		}

@@ -100,8 +100,7 @@ namespace Shapes {
 				return point2;
 			}
 			Vector3 b = v * c1;
-			Vector3 p0 = point1 + b;
-			return p0;
+			return point1 + b;
 		}
 
 		public bool Intersect (Line other, out Vector3 intersectionPoint, float distanceAllowence = 0) {
