@@ -71,12 +71,12 @@ public class LineFitter : AdvancedBehaviour {
 			elem.text = text;
 			elem.SetAllDirty();
 			StringBuilder sb = new StringBuilder();
-			Color transparent = elem.color;
+			Color savedColor = elem.color;
 			// Lays the text out invisibly for one frame so the text generator fills in the line
 			// breaks, then restores the colour.
 			elem.color = new Color(0f,0f,0f,0f);
 			yield return null;
-			elem.color = transparent;
+			elem.color = savedColor;
 			List<UILineInfo> lines = new List<UILineInfo>();
 			elem.cachedTextGenerator.GetLines(lines);
 			bool first = true;
