@@ -256,11 +256,11 @@ namespace Shapes {
 					Line l2 = lines[lines.Count-1];
 					Vector3 point;
 					if (l1.Intersect(l2, out point, distanceAllowence)) {
-						bool dup1 = !VMath.Approximatly(point, l2.point2, distanceAllowence);
-						bool dup2 = !VMath.Approximatly(point, l1.point1, distanceAllowence);
+						bool awayFromEnd = !VMath.Approximatly(point, l2.point2, distanceAllowence);
+						bool awayFromStart = !VMath.Approximatly(point, l1.point1, distanceAllowence);
 						Debug.Log(this);
-						Debug.Log("line: " + l1 + ", endLine: " + l2 + ", intersection: " + point + ", da: " + distanceAllowence + ", " + dup1 + " "+ dup2);
-						if (dup1 || dup2) {
+						Debug.Log("line: " + l1 + ", endLine: " + l2 + ", intersection: " + point + ", da: " + distanceAllowence + ", " + awayFromEnd + " "+ awayFromStart);
+						if (awayFromEnd || awayFromStart) {
 							intersectionPoints.Add(point);
 						}
 					}
