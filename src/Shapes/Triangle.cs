@@ -58,7 +58,7 @@ namespace Shapes {
 			otherPoints.Add(other.point2);
 			otherPoints.Add(other.point3);
 
-			int appr = 0;
+			int sharedPoints = 0;
 			// Matched vertices are removed so each can pair only once, and i-- rechecks the
 			// element shifted into slot i. Two or more shared vertices within 0.01 mean a shared
 			// edge.
@@ -68,13 +68,13 @@ namespace Shapes {
 						myPoints.RemoveAt(i);
 						otherPoints.RemoveAt(j);
 						i--;
-						appr++;
+						sharedPoints++;
 						break;
 					}
 				}
 			}
 
-			if (appr > 1) {
+			if (sharedPoints > 1) {
 				return true;
 			}
 			return false;
