@@ -10,10 +10,10 @@ public class RuntimeLogItem : MonoBehaviour
     /// <summary>
     /// Activates the entry only after both texts are set, so it never shows stale content.
     /// </summary>
-    public void Populate(string l, string s)
+    public void Populate(string logText, string stackText)
     {
-        log.text = l;
-        stack.text = s;
+        log.text = logText;
+        stack.text = stackText;
         gameObject.SetActive(true);
     }
     
