@@ -15,12 +15,12 @@ public class CharacterBubble : MonoBehaviour {
     /// The male flag picks background1 with yellow text, and the other case picks background2 with
     /// blue text; the bubble is shown only after it is filled.
     /// </summary>
-    public void Populate(int lvl, string dn, Sprite ava, bool male) {
+    public void Populate(int lvl, string shownName, Sprite avatarSprite, bool male) {
         level.text = "Lv. " + lvl;
-        displayName.text = dn;
+        displayName.text = shownName;
 
-        if(ava != null) {
-            avatar.sprite = ava;
+        if(avatarSprite != null) {
+            avatar.sprite = avatarSprite;
         }
 
         if (male) {
