@@ -43,8 +43,7 @@ public class SlidingUIElement : SmartUIElement {
 		if (hideOnStart) {
 			// The panel is first parked outside its parent in hideDirection, and slideIn then
 			// animates it back to origPos.
-			Vector2 pos = rTrans.CalculateOffparentPoint(origPos, hideDirection);
-			(transform as RectTransform).anchoredPosition = pos;
+			(transform as RectTransform).anchoredPosition = rTrans.CalculateOffparentPoint(origPos, hideDirection);
 
 			if (slideIn) {
 				StartCoroutine(rTrans.AnimatePosition(origPos, snapSpeed));

@@ -148,8 +148,7 @@ public class Tripod : MonoBehaviour
 					}
 				
 				}
-				float zoompoint = Input.GetAxis("Mouse ScrollWheel");
-				HandleZoom (zoompoint);
+				HandleZoom (Input.GetAxis("Mouse ScrollWheel"));
 
 			}
 
