@@ -105,7 +105,7 @@ public class BlurFader : AdvancedBehaviour {
 			SmoothBlur(t);
 		}
 		if(state){
-			SmoothBlur(1f);;
+			SmoothBlur(1f);
 		}else{
 			SmoothBlur(0f);
 		}
