@@ -11,15 +11,15 @@ public class UI3DMesh:MonoBehaviour {
     public Mesh TheMesh;
     public List<Material> Materials;
     private void ResetData() {
-        var controller = GetComponent<CanvasRenderer>();
-        controller.SetMesh(TheMesh);
+        var canvasRenderer = GetComponent<CanvasRenderer>();
+        canvasRenderer.SetMesh(TheMesh);
         
         // The material count must be set before SetMaterial is called for slot indexes up to
         // Count-1.
-        controller.materialCount = Materials.Count;
+        canvasRenderer.materialCount = Materials.Count;
     
         for(int i = 0; i < Materials.Count; i++) {
-            controller.SetMaterial(Materials[i], i);   
+            canvasRenderer.SetMaterial(Materials[i], i);   
         }
     }
     
