@@ -67,7 +67,7 @@ namespace Com.SelteTro.Loaded8s
         {
             if (Toolbox.scene == null)
             {
-                Toolbox.scene = (ISceneController)this;
+                Toolbox.scene = this;
             }
             else
             {

@@ -40,7 +40,7 @@ namespace Com.SelteTro.Loaded8s
             if(_instance == null)
             {
                 _instance = this;
-                Toolbox.settings = (ISettingsController)this;
+                Toolbox.settings = this;
             }
             else
             {

@@ -166,7 +166,7 @@ namespace Com.SelteTro.Loaded8s.PlayerProfileBlock {
 			foreach (DataController i in data)
 			{
 				if (i is ProfileInfo)
-					((ProfileInfo)i).Open();
+					i.Open();
 			}
 		}
 
@@ -175,7 +175,7 @@ namespace Com.SelteTro.Loaded8s.PlayerProfileBlock {
 			foreach (DataController i in data)
 			{
 				if (i is Achievements)
-					((Achievements)i).Open();
+					i.Open();
 			}
 		}
 		

@@ -207,7 +207,7 @@ namespace Com.SelteTro.Loaded8s.Store {
                 {
                     continue;
                 }
-                GameObject newObj = GameObject.Instantiate(templateItemView.gameObject, templateItemView.transform.parent, false) as GameObject;
+                GameObject newObj = GameObject.Instantiate(templateItemView.gameObject, templateItemView.transform.parent, false);
                 newObj.SetActive(true);
                 StoreItemView itemView = newObj.GetComponent<StoreItemView>();
                 itemView.Populate(d, this.playerData, GetItemSprite(d));
