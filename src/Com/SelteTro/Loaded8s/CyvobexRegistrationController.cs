@@ -139,8 +139,7 @@ namespace Com.SelteTro.Loaded8s{
 
 		protected override void WriteToPersistentData(){
 			GameController.Instance.persistentData.loginType = PersistentData.LoginType.STANDARD;
-			bool persistent = keepMeSignedIn.isChecked;
-			if (persistent) {
+			if (keepMeSignedIn.isChecked) {
 				GameController.Instance.persistentData.password =  password;
 				GameController.Instance.persistentData.username = username;
 			} else {

@@ -246,8 +246,7 @@ namespace Com.SelteTro.Loaded8s
 
 				if (response.err == 0) {
 					Action<AuthenticateUserResponse> callback = delegate(AuthenticateUserResponse res) {
-						ErrorType s = res.error;
-						switch (s) {
+						switch (res.error) {
 						case ErrorType.ALL_FINE:
 							MixpanelAnalytics.SignUp("Gamecenter");
 							Toolbox.game.persistentData.loginType = PersistentData.LoginType.GAMECENTER;
