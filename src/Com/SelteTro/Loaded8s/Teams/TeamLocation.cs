@@ -238,10 +238,10 @@ namespace Com.SelteTro.Loaded8s.Teams
 			return GameController.Instance.playerData.teamId;
 		}
 
-		int i = 0;
+		int teamCount = 0;
 		void InitTeamsHolder(GetTeamsResponse.Team team)
 		{
-			i++;
+			teamCount++;
 
 			if(team.teamId != 0)
 			{
@@ -253,13 +253,13 @@ namespace Com.SelteTro.Loaded8s.Teams
 
 		void SetTeamRank(List<TeamData.Team> allTeam)
 		{
-			int boStart = 1;
+			int rank = 1;
 			foreach (var team in allTeam)
 			{
-				team.rank = boStart;
-				TeamGlobalController.Instance.GetTeamData(team.id).rank = boStart;
+				team.rank = rank;
+				TeamGlobalController.Instance.GetTeamData(team.id).rank = rank;
 				TeamGlobalController.Instance.GetTeamData(team.id).points = team.teamPoints;
-				boStart++;
+				rank++;
 			}
 		}
 }
