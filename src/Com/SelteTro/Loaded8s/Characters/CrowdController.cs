@@ -106,9 +106,9 @@ namespace Com.SelteTro.Loaded8s.Characters {
                         if(players.Count > 0) {
                             // Each fetched player is taken at random and removed from the list, so
                             // the same player never appears twice.
-                            int _i = Random.Range(0, players.Count);
-                            p = players[_i];
-                            players.RemoveAt(_i);
+                            int picked = Random.Range(0, players.Count);
+                            p = players[picked];
+                            players.RemoveAt(picked);
                         } else {
                             // Bot levels fall in 0 to 99, since Random.Range with ints excludes
                             // the upper bound.
