@@ -128,11 +128,11 @@ namespace Com.SelteTro.Loaded8s.Tournament
 			{
 				//is not base case, get winning team of each match and compare
 				int left = bracketId - Mathf.RoundToInt(Mathf.Pow(10, (phase+1)));
-				int t1 = RecursiveGetTeamId(left, phase - 1, orignalPhase);
+				int leftTeamId = RecursiveGetTeamId(left, phase - 1, orignalPhase);
 				int right = left + Mathf.RoundToInt(Mathf.Pow(2, phase - 1));
-				int t2 = RecursiveGetTeamId(right, phase - 1, orignalPhase);
+				int rightTeamId = RecursiveGetTeamId(right, phase - 1, orignalPhase);
 				// Max picks the one surviving team, since an eliminated branch yields -1.
-				teamId = Mathf.Max(t1, t2);
+				teamId = Mathf.Max(leftTeamId, rightTeamId);
 			}
 
 			return teamId;
@@ -272,16 +272,16 @@ namespace Com.SelteTro.Loaded8s.Tournament
 			foreach(System.Collections.Generic.KeyValuePair<string,TournamentResponse.TeamData> team in other.Teams)
 			{
 				int teamId = int.Parse(team.Key.Substring(1));
-				TeamData t = new TeamData(team.Value);
-				teams.Add(teamId, t);
+				TeamData teamData = new TeamData(team.Value);
+				teams.Add(teamId, teamData);
 				// Two teams sharing a bracket index throw here; the indices are logged before
 				// rethrowing.
 				try
 				{
-					bracketIndexCrossRef.Add(t.bracketIndex, teamId);
+					bracketIndexCrossRef.Add(teamData.bracketIndex, teamId);
 				}catch(System.ArgumentException e)
 				{
-					Debug.LogError("Bracket index ="+t.bracketIndex + " TeamID ="+teamId);
+					Debug.LogError("Bracket index ="+teamData.bracketIndex + " TeamID ="+teamId);
 					throw e;
 				}
 			}
@@ -325,10 +325,10 @@ namespace Com.SelteTro.Loaded8s.Tournament
 			{
 				public int phase;
 				public int points;
-				public TempData(int p, int po)
+				public TempData(int phase, int points)
 				{
-					phase = p;
-					points = po;
+					this.phase = phase;
+					this.points = points;
 				}
 			}
 		}
