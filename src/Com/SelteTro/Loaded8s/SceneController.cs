@@ -17,11 +17,11 @@ namespace Com.SelteTro.Loaded8s
         public LocationType type;
         public string sceneName;
 
-        public LocationInfo(Location l, LocationType t, string n)
+        public LocationInfo(Location location, LocationType type, string sceneName)
         {
-            location = l;
-            type = t;
-            sceneName = n;
+            this.location = location;
+            this.type = type;
+            this.sceneName = sceneName;
         }
     }
 
@@ -148,15 +148,15 @@ namespace Com.SelteTro.Loaded8s
                 return;
             }
 
-            LocationInfo l = locs[location];
+            LocationInfo info = locs[location];
 
-            if (l.location == Location.City)
+            if (info.location == Location.City)
             {
                 LoadCity(reload);
             }
             else
             {
-                GoToScene(l.sceneName, reload);
+                GoToScene(info.sceneName, reload);
             }
 
             try
@@ -166,7 +166,7 @@ namespace Com.SelteTro.Loaded8s
                 // unsaved mask, and the player is not in the tutorial.
                 if (data.currentLocation != location && (location & unsavedLocations) == 0 && !data.tutorial)
                 {
-                    Toolbox.network.UpdateLocation(location.ToString(), (l.type == LocationType.Casino), (response) => {
+                    Toolbox.network.UpdateLocation(location.ToString(), (info.type == LocationType.Casino), (response) => {
                         if (response.error != ErrorType.ALL_FINE)
                         {
                             Debug.LogError("Faield to update user location: " + response.error + ": " + response.errorMsg);
@@ -181,7 +181,7 @@ namespace Com.SelteTro.Loaded8s
 
             // Updated after the load starts, so the city scene name set by LoadCity is overwritten
             // by the plain City entry.
-            _currentLocation = l;
+            _currentLocation = info;
         }
 
         public void GoToLastLocation(Action callback = null)
