@@ -15,8 +15,8 @@ namespace Com.SelteTro.Loaded8s {
 			public NetworkResponse res;
 			public Action callback;
 
-			public Request(string p, object para, NetworkResponse r, Action c) {
-				path = p; parameters = para; res = r; callback = c;
+			public Request(string path, object parameters, NetworkResponse res, Action callback) {
+				this.path = path; this.parameters = parameters; this.res = res; this.callback = callback;
 			}
 		}
 		
@@ -397,7 +397,7 @@ namespace Com.SelteTro.Loaded8s {
 				if(res.error == ErrorType.ALL_FINE) {
 					// Analytics only runs for BOTTLE, SPECIAL and HIDING items; other item types
 					// are not reported.
-					GameController.StoreItem item = GameController.Instance.storeItems.Find(ii => ii.id == itemId);
+					GameController.StoreItem item = GameController.Instance.storeItems.Find(storeItem => storeItem.id == itemId);
 					switch(item.type) {
 					case(GameController.ITEM_TYPE.BOTTLE): {
 						MixpanelAnalytics.Purchasing (item.description);
@@ -822,9 +822,9 @@ namespace Com.SelteTro.Loaded8s {
 		public string text;
 		public SocketErr error;
 
-		public SocketResponse(string t, SocketErr e) {
-			text = t;
-			error = e;
+		public SocketResponse(string text, SocketErr error) {
+			this.text = text;
+			this.error = error;
 		}
 
 		public SocketResponse() {
@@ -956,10 +956,10 @@ namespace Com.SelteTro.Loaded8s {
 			public Player() {
 			}
 
-			public Player(int l, string dn, string a) {
-				level = l;
-				displayName = dn;
-				avatar = a;
+			public Player(int level, string displayName, string avatar) {
+				this.level = level;
+				this.displayName = displayName;
+				this.avatar = avatar;
 			}
 		}
 	}
