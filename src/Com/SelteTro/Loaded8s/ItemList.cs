@@ -114,10 +114,10 @@ namespace Com.SelteTro.Loaded8s {
             public string id;
             public long count;
 
-            public Item(string i, long c)
+            public Item(string id, long count)
             {
-                id = i;
-                count = c;
+                this.id = id;
+                this.count = count;
             }
 
             public override string ToString()

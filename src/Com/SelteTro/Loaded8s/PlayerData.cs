@@ -104,14 +104,14 @@ namespace Com.SelteTro.Loaded8s
                     IDictionary flagDict = dataDict["flags"] as IDictionary;
                     foreach(object key in flagDict.Keys)
                     {
-                        string str = key.ToString();
-                        if(flags.ContainsKey(str))
+                        string flagName = key.ToString();
+                        if(flags.ContainsKey(flagName))
                         {
-                            flags[str] = Convert.ToBoolean(flagDict[str]);
+                            flags[flagName] = Convert.ToBoolean(flagDict[flagName]);
                         }
                         else
                         {
-                            flags.Add(str, Convert.ToBoolean(flagDict[str]));
+                            flags.Add(flagName, Convert.ToBoolean(flagDict[flagName]));
                         }
                     }
                 }
