@@ -333,7 +333,7 @@ namespace Com.SelteTro.Loaded8s
 	{
 		void OpenGlobal();
 		void OpenStore(int type);
-		void OpenAsTutorial(Action del);
+		void OpenAsTutorial(Action onPurchased);
 		void CloseStore();
 	}
 

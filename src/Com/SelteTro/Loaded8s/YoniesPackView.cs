@@ -14,7 +14,7 @@ namespace Com.SelteTro.Loaded8s
         public object meta;
         public YoniesStoreController controller;
 
-        public void Populate( int yons, float c, object obj )
+        public void Populate( int yons, float price, object obj )
         {
             // Values of 10000 and up are shortened, so the number fits the label.
             if ( yons < 10000 )
@@ -26,7 +26,7 @@ namespace Com.SelteTro.Loaded8s
                 yonies.text = VMath.ShortenFloat( yons );
             }
             // Cost is shown in dollars using the default float formatting.
-            cost.text = "$"+c.ToString();
+            cost.text = "$"+price.ToString();
             meta = obj;
         }
 

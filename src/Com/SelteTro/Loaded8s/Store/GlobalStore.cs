@@ -55,9 +55,9 @@ namespace Com.SelteTro.Loaded8s.Store
             globalStoreDUIE.Disappear();
         }
 
-        public void OpenAsTutorial(Action del)
+        public void OpenAsTutorial(Action onPurchased)
         {
-            // The tutorial always opens store type 5, and del runs after its first successful
+            // The tutorial always opens store type 5, and onPurchased runs after its first successful
             // purchase.
             OpenStore(5);
             // A guest gets the store's message instead and the screen stays as it was.
@@ -67,7 +67,7 @@ namespace Com.SelteTro.Loaded8s.Store
             Toolbox.globalUI.ChangeUIStatus(UIStatus.OFF);
             returnButton.SetActive(false);
             sc.HideShopButton();
-            sc.onSelectOnce += del;
+            sc.onSelectOnce += onPurchased;
         }
 
         public void OpenStore(int type)

@@ -62,18 +62,18 @@ namespace Com.SelteTro.Loaded8s.Store{
 			if (activeViews == null) {
 				activeViews = new List<StoreItemView> ();
 			}
-			foreach(StoreItemData _data in items){
+			foreach(StoreItemData data in items){
 				// Type 6 keeps the purchased flags from the data, since those items are not in the
 				// player's item list.
 				if(type != 6){
 					// Writes into the shared data objects, so later reads of the same list see the
 					// flag.
-					_data.purchased = playerData.itemList.Contains (_data.id);
+					data.purchased = playerData.itemList.Contains (data.id);
 				}				
 				var newItem = Instantiate (templateItemView.gameObject, templateItemView.transform.parent, false);
 				newItem.SetActive (true);
 				StoreItemView siv = newItem.GetComponent<StoreItemView> ();
-				siv.Populate (_data, playerData, GetItemSprite(_data));
+				siv.Populate (data, playerData, GetItemSprite(data));
 				siv.onItemClicked += OnItemClicked;
 				activeViews.Add (siv);
 			}
