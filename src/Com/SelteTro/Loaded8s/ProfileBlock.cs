@@ -125,9 +125,9 @@ namespace Com.SelteTro.Loaded8s
             }
         }
 
-        public void SetYonis( int y )
+        public void SetYonis( int yonis )
         {
-            yonies.text = y.ToString();
+            yonies.text = yonis.ToString();
         }
     }
 }

@@ -13,10 +13,10 @@ public class AirportMapController : MapController {
 	public override void SetPoints ()
 	{
 		base.SetPoints ();
-		foreach (City c in city.Flights.Keys) {
-			MapPointButton p = GetDestinationPointButton (c);
-			CityModel d = GetCity (c);
-			p.SetDetails (d.Name, d.ShortName, city.Flights[c].Cost, d.UnlockedLevel, d.OnBuild);
+		foreach (City id in city.Flights.Keys) {
+			MapPointButton point = GetDestinationPointButton (id);
+			CityModel destination = GetCity (id);
+			point.SetDetails (destination.Name, destination.ShortName, city.Flights[id].Cost, destination.UnlockedLevel, destination.OnBuild);
 		}
 	}
 	public override void BoughtTicket (MapPointButton mapPoint)
