@@ -113,12 +113,12 @@ namespace Com.SelteTro.Loaded8s {
                 iconsDict.Add(data.name, data);
         }
 
-        public Sprite SetImg(Location name, bool locked)
+        public Sprite GetImg(Location name, bool locked)
         {
             if (iconsDict.ContainsKey(name))
                 return iconsDict[name].GetImg(locked);
             else {
-                Debug.Log("SetImg, " + name + " doesn't exist");
+                Debug.Log("GetImg, " + name + " doesn't exist");
                 return null;
             }
         }

@@ -151,7 +151,7 @@ namespace Com.SelteTro.Loaded8s {
             {
                 // A missing CityController instance lands in the catch and is only logged; the
                 // star setup below still runs.
-                myImage.sprite = CityController.instance.SetImg(myLocation, lockLocation);
+                myImage.sprite = CityController.instance.GetImg(myLocation, lockLocation);
             }
             catch (System.NullReferenceException e)
             {

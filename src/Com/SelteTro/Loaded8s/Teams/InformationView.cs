@@ -54,8 +54,8 @@ namespace Com.SelteTro.Loaded8s.Teams
                         GameObject instance = Instantiate(prototypeTop);
                         instance.transform.SetParent(topParent, false);
                         NewTopItem topItem = instance.GetComponent<NewTopItem>();
-                        Sprite medalSprite = SetMedal(index);
-                        Sprite back = SetBackground(index, "members");
+                        Sprite medalSprite = GetMedal(index);
+                        Sprite back = GetBackground(index, "members");
                         topItem.Populate(topMem, index, back, medalSprite);
                         instance.SetActive(true);
                         createdObjectes.Add(instance);
@@ -67,7 +67,7 @@ namespace Com.SelteTro.Loaded8s.Teams
         /// <summary>
         /// Only ranks 1 to 3 get a medal; any other index yields null, which hides the medal image.
         /// </summary>
-        private Sprite SetMedal(int index)
+        private Sprite GetMedal(int index)
         {
             switch (index)
             {
@@ -85,7 +85,7 @@ namespace Com.SelteTro.Loaded8s.Teams
         /// Ranks 1 to 3 get yellow, silver, bronze; 4 to 10 get green for members or blue for
         /// teams; the rest get blue.
         /// </summary>
-        private Sprite SetBackground(int index, string type)
+        private Sprite GetBackground(int index, string type)
         {
             switch (index)
             {
@@ -124,8 +124,8 @@ namespace Com.SelteTro.Loaded8s.Teams
                 GameObject instance = Instantiate(prototypeLeague);
                 instance.transform.SetParent(leagueParent, false);
                 NewTeamItem teamItem = instance.GetComponent<NewTeamItem>();
-                Sprite medalSprite = SetMedal(index);
-                Sprite back = SetBackground(index, "teams");
+                Sprite medalSprite = GetMedal(index);
+                Sprite back = GetBackground(index, "teams");
                 teamItem.Populate(team, index, back, medalSprite);
                 // Stores the row on the team so the league tab can select the player's own team
                 // later.
