@@ -78,12 +78,12 @@ namespace Com.SelteTro.Loaded8s.Tournament
 					secondsText = seconds.ToString();
 				}
 
-				string str = null;
+				string status = null;
 				// Phases below -1 mark maintenance, shown under the countdown.
 				if(phase < -1) 
-					str = "Maintenance";
+					status = "Maintenance";
 
-				timerText.text = daysText+"d "+hoursText+":"+minutesText+":"+secondsText+ (str != null ? "\n"+str : string.Empty);
+				timerText.text = daysText+"d "+hoursText+":"+minutesText+":"+secondsText+ (status != null ? "\n"+status : string.Empty);
 			}
 			else
 			{
