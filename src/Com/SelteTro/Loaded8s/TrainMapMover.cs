@@ -30,12 +30,12 @@ namespace Com.SelteTro.Loaded8s {
         }
 
         // 指定位置から指定位置まで移動
-        public void Ride(Vector3 point1, Vector3 point2, Action callback = null) {
+        public void Ride(Vector3 from, Vector3 to, Action callback = null) {
             // 指定位置
-            transform.position = point1;
+            transform.position = from;
 
             // 姿勢制御
-            transform.up = (point2 - point1).normalized;
+            transform.up = (to - from).normalized;
 
             // 再生
             if (audio != null) {
@@ -43,7 +43,7 @@ namespace Com.SelteTro.Loaded8s {
             }
 
             // 目的位置まで移動
-            StartCoroutine(RideCo(point2, callback), null);
+            StartCoroutine(RideCo(to, callback), null);
         }
 
         /// <summary>

@@ -16,14 +16,14 @@ namespace Com.SelteTro.Loaded8s.Teams
             public long members;
             public NewTeamItem tItem;
 
-            public Team(int teamId, Sprite icon, long points, string name, List<Members> top, long mem)
+            public Team(int teamId, Sprite icon, long points, string name, List<Members> top, long members)
             {
                 id = teamId;
                 image = icon;
                 teamPoints = points;
                 displayName = name;
                 topMembers = top;
-                this.members = mem;
+                this.members = members;
             }
 
             /// <summary>
