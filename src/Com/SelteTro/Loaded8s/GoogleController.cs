@@ -40,10 +40,10 @@ namespace Com.SelteTro.Loaded8s
             public bool result;
             public string data;
 
-            public AuthResponse(bool r, string d)
+            public AuthResponse(bool result, string data)
             {
-                result = r;
-                data = d;
+                this.result = result;
+                this.data = data;
             }
         }
         void Start()
@@ -112,8 +112,8 @@ namespace Com.SelteTro.Loaded8s
             NetworkController.instance.AuthenticateGooglePlus(userId,null, SystemInfo.deviceUniqueIdentifier, (AuthenticateUserResponse response) => {
                 if(response.error != ErrorType.ALL_FINE && response.errorCode == 8003 && !string.IsNullOrEmpty(authorizationCode))
                 {
-                    NetworkController.instance.AuthenticateGooglePlus(userId,authorizationCode, SystemInfo.deviceUniqueIdentifier, (AuthenticateUserResponse response2) => {
-                        callback.Invoke(response2);
+                    NetworkController.instance.AuthenticateGooglePlus(userId,authorizationCode, SystemInfo.deviceUniqueIdentifier, (AuthenticateUserResponse codeResponse) => {
+                        callback.Invoke(codeResponse);
                     });
                 }
                 else
