@@ -11,7 +11,7 @@ namespace Com.SelteTro.Loaded8s.PlayerProfileBlock {
 		/// One line for each achievement of the init data: its name (textA), the stars reached of
 		/// its goals (textB) and the player's count toward the next goal, or "Done" (textC).
 		/// </summary>
-		public override void Populate(PlayerProfileController.player p, PlayerData pData)
+		public override void Populate(PlayerProfileController.player profile, PlayerData pData)
 		{
 			System.Text.StringBuilder names = new System.Text.StringBuilder();
 			System.Text.StringBuilder stars = new System.Text.StringBuilder();
@@ -60,7 +60,7 @@ namespace Com.SelteTro.Loaded8s.PlayerProfileBlock {
 			achievements.Disappear();
 		}
 
-		public virtual void Populate(PlayerProfileController.player p, PlayerData pData)
+		public virtual void Populate(PlayerProfileController.player profile, PlayerData pData)
 		{
 		}
 	}
@@ -163,19 +163,19 @@ namespace Com.SelteTro.Loaded8s.PlayerProfileBlock {
 
 		public void PlayerProfileClicked()
 		{
-			foreach (DataController i in data)
+			foreach (DataController controller in data)
 			{
-				if (i is ProfileInfo)
-					i.Open();
+				if (controller is ProfileInfo)
+					controller.Open();
 			}
 		}
 
 		public void AchievementsClicked()
 		{
-			foreach (DataController i in data)
+			foreach (DataController controller in data)
 			{
-				if (i is Achievements)
-					i.Open();
+				if (controller is Achievements)
+					controller.Open();
 			}
 		}
 		

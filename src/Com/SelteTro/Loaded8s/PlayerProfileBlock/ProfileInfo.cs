@@ -41,7 +41,7 @@ namespace Com.SelteTro.Loaded8s.PlayerProfileBlock
         #pragma warning disable 0414 
         private int delta;
 
-        public override void Populate(PlayerProfileController.player p, PlayerData pData)
+        public override void Populate(PlayerProfileController.player profile, PlayerData pData)
         {
             displayName.text = "Display Name: " + pData.displayName;
             level.text = "Level: " + pData.level;
@@ -50,10 +50,10 @@ namespace Com.SelteTro.Loaded8s.PlayerProfileBlock
             // on the same layer as the panel.
             SetLayerRecursively(avatarModel.gameObject, 5);
             teamName.text = "Team Name: " + TeamGlobalController.Instance.GetTeamData(pData.teamId).name;
-            yonis.text = "Yonis: " + p.yonis;
-            juicePoints.text = "Juice Points: " + p.juicePoints;
-            experience.text = "Experience: " + p.experience;
-            teamPoints.text = "Team Points: " + p.userTeamPoints;
+            yonis.text = "Yonis: " + profile.yonis;
+            juicePoints.text = "Juice Points: " + profile.juicePoints;
+            experience.text = "Experience: " + profile.experience;
+            teamPoints.text = "Team Points: " + profile.userTeamPoints;
         }
 
         public override void Open()
