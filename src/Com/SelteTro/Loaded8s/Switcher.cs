@@ -23,8 +23,8 @@ namespace Com.SelteTro.Loaded8s {
 			// skips the remaining entries. Deactivating this GameObject before then stops the
 			// coroutine.
 			StartCoroutine(VCo.WaitForFrames(framesToWait, delegate {
-				foreach (SwitcherData i in objectsToLoad) {
-					i.gObj.SetActive(i.state);
+				foreach (SwitcherData entry in objectsToLoad) {
+					entry.gObj.SetActive(entry.state);
 				}
 			}));
 		}

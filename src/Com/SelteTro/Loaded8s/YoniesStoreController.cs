@@ -65,12 +65,12 @@ namespace Com.SelteTro.Loaded8s
 
                 // protoIndex must be a valid index into prototypes, and each prototype must carry
                 // a YoniesPackView component.
-                var obj = Instantiate(prototypes[entry.protoIndex], content);
-                createdObjects.Add(obj);
+                var packObject = Instantiate(prototypes[entry.protoIndex], content);
+                createdObjects.Add(packObject);
                 // The loop index is handed to the view so a click can map back into packsData;
                 // reordering packsData after populating breaks that mapping.
-                obj.GetComponent<YoniesPackView>().Populate(entry.yonniesCount, entry.cost, i);
-                obj.SetActive(true);
+                packObject.GetComponent<YoniesPackView>().Populate(entry.yonniesCount, entry.cost, i);
+                packObject.SetActive(true);
             }
         }
 
