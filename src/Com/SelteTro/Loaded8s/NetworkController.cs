@@ -757,7 +757,7 @@ namespace Com.SelteTro.Loaded8s {
 									if(res.reauthentications < 3) {
 										SendToApi(loginParams.path, loginParams.parameters, aRes, () => {
 											if(aRes.error == ErrorType.ALL_FINE) {
-												// The error is reset to NONE so the retried request
+												// The error is reset to ALL_FINE so the retried request
 												// does not start out looking like a failure.
 												res.error = aRes.error;
 												
