@@ -27,8 +27,8 @@ namespace Com.SelteTro.Loaded8s
 		{
 			if(Application.platform == RuntimePlatform.IPhonePlayer)
 			{
-				StartCoroutine(GameCenter.Authenticate((GameCenter.VerificationData obj)=>{
-					callback.Invoke(obj);
+				StartCoroutine(GameCenter.Authenticate((GameCenter.VerificationData verification)=>{
+					callback.Invoke(verification);
 				}));
 			}
 			else
