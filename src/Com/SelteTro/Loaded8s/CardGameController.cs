@@ -360,7 +360,7 @@ namespace Com.SelteTro.Loaded8s
         {
             // Sets the end state at once so that exit and rematch behave as after a finished game,
             // even before the end screen appears.
-            bool win = (winner == me) ? true : false;
+            bool win = winner == me;
             isGameEnded = true;
             enableRematch = true;
             BlurFader.BlurAll();
@@ -380,7 +380,7 @@ namespace Com.SelteTro.Loaded8s
         /// </summary>
         public void ViewOpponentPiles(IDictionary[] opponentPiles)
         {
-            PlayerPile[] playerPiles = GuiController.table.opponentPiles;
+            PlayerPile[] tableOpponentPiles = GuiController.table.opponentPiles;
             IList[] cards = new IList[opponentPiles.Length];
             for (int i = 0; i < cards.Length; i++)
             {
@@ -389,7 +389,7 @@ namespace Com.SelteTro.Loaded8s
                 for (int j = 0; j < cardsDic.Length; j++)
                 {
                     cardsDic[j] = (IDictionary)cards[i][j];
-                    Card c = playerPiles[i].GetCard(j);
+                    Card c = tableOpponentPiles[i].GetCard(j);
                     if (c != null)
                     {
                         c.SetIdentity((string)cardsDic[j]["name"], false);
@@ -406,8 +406,8 @@ namespace Com.SelteTro.Loaded8s
         {
             guiController.CreateTable();
 
-            PlayerPile[] p = GuiController.table.playerPiles;
-            PlayerPile[] o = GuiController.table.opponentPiles;
+            PlayerPile[] tablePlayerPiles = GuiController.table.playerPiles;
+            PlayerPile[] tableOpponentPiles = GuiController.table.opponentPiles;
             IList[] cards = new IList[playerPiles.Length];
 
             for (int i = 0; i < cards.Length; i++)
@@ -432,7 +432,7 @@ namespace Com.SelteTro.Loaded8s
                     }
                     // MoveToPileOnBackup is called for every card, even one whose identity was
                     // rejected.
-                    c.MoveToPileOnBackup(p[i]);
+                    c.MoveToPileOnBackup(tablePlayerPiles[i]);
                 }
             }
 
@@ -458,7 +458,7 @@ namespace Com.SelteTro.Loaded8s
                         Debug.Log("CardGameController.SetPilesOnReconnect(): ((string)cardsDic[j][\"name\"]) " + ((string)cardsDic[j]["name"]));
                         c.Revealed = (bool)cardsDic[j]["revealed"];
                     }
-                    c.MoveToPileOnBackup(o[i]);
+                    c.MoveToPileOnBackup(tableOpponentPiles[i]);
                 }
             }
 
@@ -671,11 +671,9 @@ namespace Com.SelteTro.Loaded8s
             {
                 return true;
             }
-            int c = targetPile.CountConcealed();
-            // h is only a copy of c.
-            int h = c;
-            if ((c == 0 && targetPile.Count >= 3) ||
-                (h == 1 && targetPile.Count >= 4))
+            int concealed = targetPile.CountConcealed();
+            if ((concealed == 0 && targetPile.Count >= 3) ||
+                (concealed == 1 && targetPile.Count >= 4))
             {
                 return true;
             }
@@ -812,8 +810,7 @@ namespace Com.SelteTro.Loaded8s
                 // cards as any suit.
                 List<Card> cardsUsed = counts[2];
                 cardsUsed.AddRange(counts[1]);
-                bool isFlush = IsFlash(cardsUsed);
-                if (isFlush)
+                if (IsFlash(cardsUsed))
                 {
                     pile.pokerHandType = GameTable.PokerHandType.Flush;
                 }
