@@ -174,7 +174,7 @@ namespace Com.SelteTro.Loaded8s
         /// Set to false by the first GameOver call, so the analytics end-game event is sent only
         /// once per instance.
         /// </summary>
-        bool isGameOver = true;
+        bool reportEndGame = true;
 
         [SerializeField] Timer rematchTimer;
 
@@ -250,7 +250,7 @@ namespace Com.SelteTro.Loaded8s
                     case PokerHandType.FullHouse:
                         // The lightning pass is scheduled at start time plus 1 second, so it
                         // follows the one-second shake.
-                        float fullHouseShakeTime = 1.0f;;
+                        float fullHouseShakeTime = 1.0f;
                         pile.EvaluatedHand[0].Shaker.StartShake(fullHouseShakeTime);
                         pile.EvaluatedHand[1].Shaker.StartShake(fullHouseShakeTime);
                         pile.EvaluatedHand[2].Shaker.StartShake(fullHouseShakeTime);
@@ -439,10 +439,10 @@ namespace Com.SelteTro.Loaded8s
 		void MoveCardtoMousePointer(Card card)
 		{
             Vector3 mousePoint = new Vector3(Input.mousePosition.x, Input.mousePosition.y, Camera.main.WorldToScreenPoint( card.transform.position).z);
-            Vector3 objTransform = Camera.main.ScreenToWorldPoint(mousePoint);
-            objTransform.z = -1;
+            Vector3 cardPosition = Camera.main.ScreenToWorldPoint(mousePoint);
+            cardPosition.z = -1;
 
-            card.transform.position = objTransform;
+            card.transform.position = cardPosition;
         }
 
 		RaycastHit2D RaycastMouseOnLayer()
@@ -543,10 +543,10 @@ namespace Com.SelteTro.Loaded8s
 					{
 						// True when nothing is being dragged, which is the value passed on to
 						// MoveToPile.
-						var wasDragging = DraggingCard == null;
+						var notDragging = DraggingCard == null;
 						if (table.playerHandPile.GetTopCard() != null)
 						{
-							table.playerHandPile.GetTopCard().MoveToPile(pile, wasDragging);
+							table.playerHandPile.GetTopCard().MoveToPile(pile, notDragging);
 						}
 
 						DraggingCard = null;
@@ -614,12 +614,12 @@ namespace Com.SelteTro.Loaded8s
         /// </summary>
         internal void GameOver()
         {
-            if(isGameOver)
+            if(reportEndGame)
             {
                 MixpanelAnalytics.EndGame();
             }
 
-            isGameOver = false;
+            reportEndGame = false;
 
             backButton.interactable = true;
 
