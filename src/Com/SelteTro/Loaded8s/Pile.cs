@@ -76,21 +76,20 @@ namespace Com.SelteTro.Loaded8s
         }
 
         /// <summary>
-        /// Gets the card named <paramref name="cd"/> from the cards in this <see cref="Pile"/>.
+        /// Gets the card named <paramref name="cardName"/> from the cards in this <see cref="Pile"/>.
         /// </summary>
-        /// <param name="cd">The name of the <see cref="Card"/> to retrieve.</param>
-        /// <returns>The <see cref="Card"/> whose name is <paramref name="cd"/>, otherwise null.</returns>
-        public Card GetCard(string cd)
+        /// <param name="cardName">The name of the <see cref="Card"/> to retrieve.</param>
+        /// <returns>The <see cref="Card"/> whose name is <paramref name="cardName"/>, otherwise null.</returns>
+        public Card GetCard(string cardName)
         {
-            Card card = null;
             foreach (Card pileCard in this.cards)
             {
-                if (pileCard.name == cd)
+                if (pileCard.name == cardName)
                 {
                     return pileCard;
                 }
             }
-            return card;
+            return null;
         }
 
         public virtual bool RemoveCard(Card card)
