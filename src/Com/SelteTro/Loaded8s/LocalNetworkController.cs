@@ -237,20 +237,20 @@ namespace Com.SelteTro.Loaded8s
         /// </summary>
         public void PlayerExited()
         {
-            this.SendData(Command.PlayerExited, (System.Action)(() =>
+            this.SendData(Command.PlayerExited, () =>
             {
                 this.socket.Kill();
                 this.socket = null;
-            }), new object[0]);
+            }, new object[0]);
         }
 
         public void PlayerForfeit()
         {
-            this.SendData(Command.PlayerForfeit, (System.Action)(() =>
+            this.SendData(Command.PlayerForfeit, () =>
             {
                 this.socket.Kill();
                 this.socket = null;
-            }), new object[0]);
+            }, new object[0]);
         }
 
         #endregion Public Methods
@@ -355,14 +355,14 @@ namespace Com.SelteTro.Loaded8s
                             // val2 is optional and, when present, must be a list of bools. Any
                             // other element type makes the cast throw.
                             var list = msg.val2 as System.Collections.IList;
-                            bool[] extra = new bool[list.Count];
-                            for (int i = 0; i < extra.Length; i++)
+                            bool[] options = new bool[list.Count];
+                            for (int i = 0; i < options.Length; i++)
                             {
-                                extra[i] = (bool)list[i];
+                                options[i] = (bool)list[i];
                             }
                             // The card identity is revealed only when the drawing player is this
                             // client.
-                            if (CardGameController.Instance.DrawCard(msg.currentPlayer, extra).SetIdentity(msg.val1.ToString(), msg.currentPlayer.Equals(CardGameController.Instance.Me)))
+                            if (CardGameController.Instance.DrawCard(msg.currentPlayer, options).SetIdentity(msg.val1.ToString(), msg.currentPlayer.Equals(CardGameController.Instance.Me)))
                             {
                                 this.SendData(msg.command, null);
                             }
