@@ -33,9 +33,9 @@ namespace Com.SelteTro.Loaded8s
             // further delay.
             StartCoroutine(VCo.WaitForFrames(framesToWait, () =>
             {
-                foreach (var i in objectsToLoad)
+                foreach (var objectToLoad in objectsToLoad)
                 {
-                    i.SetActive(true);
+                    objectToLoad.SetActive(true);
                 }
             }));
         }

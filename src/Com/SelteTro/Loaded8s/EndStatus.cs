@@ -26,15 +26,15 @@ namespace Com.SelteTro.Loaded8s{
 			
 			im.preserveAspect = true;
 			string avatarId = GameController.Instance.playerData.avatar;
-			AvatarController.MyAvatar a = GameController.Instance.avatarController.GetAvatar(avatarId);
+			AvatarController.MyAvatar avatar = GameController.Instance.avatarController.GetAvatar(avatarId);
 			// Falls back to the "a1f" avatar when the player's avatar id is not found.
-			if(a == null)
-				a = GameController.Instance.avatarController.GetAvatar("a1f");
+			if(avatar == null)
+				avatar = GameController.Instance.avatarController.GetAvatar("a1f");
 
 			// The avatar is created once and reused on later calls, so a later change of player
 			// avatar is not reflected here.
 			if (myAvatar == null) {
-				myAvatar = GameObject.Instantiate(a.prefab.gameObject).GetComponent<Character> ();
+				myAvatar = GameObject.Instantiate(avatar.prefab.gameObject).GetComponent<Character> ();
 				// Its NavMeshAgent is turned off so the agent does not move the avatar away from
 				// the placement point.
 				myAvatar.GetComponent<UnityEngine.AI.NavMeshAgent> ().enabled = false;

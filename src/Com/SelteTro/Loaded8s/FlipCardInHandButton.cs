@@ -9,12 +9,12 @@ namespace Com.SelteTro.Loaded8s
 	{
 		void OnMouseDown ()
 		{
-			HandPile h = CardGameController.Instance.GuiController.table.playerHandPile;
+			HandPile handPile = CardGameController.Instance.GuiController.table.playerHandPile;
 			// Only the top card of the hand is flipped; the table itself must be present or this
 			// throws.
-			if (h != null && h.GetTopCard() != null)
+			if (handPile != null && handPile.GetTopCard() != null)
 			{
-				h.GetTopCard().FlipCard();
+				handPile.GetTopCard().FlipCard();
 			}
 		}
 	}
