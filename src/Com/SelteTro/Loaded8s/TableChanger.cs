@@ -27,15 +27,15 @@ namespace Com.SelteTro.Loaded8s
             switch (GameController.Instance.playerData.currentLocation)
             {
                 case Location.BannanaKabanna:
-                    table.sprite = this.SetSprtie(Location.BannanaKabanna);
+                    table.sprite = this.FindSprite(Location.BannanaKabanna);
                     break;
 
                 case Location.Winwin:
-                    table.sprite = this.SetSprtie(Location.Winwin);
+                    table.sprite = this.FindSprite(Location.Winwin);
                     break;
 
                 case Location.The8:
-                    table.sprite = this.SetSprtie(Location.The8);
+                    table.sprite = this.FindSprite(Location.The8);
                     break;
 
                 default:
@@ -47,7 +47,7 @@ namespace Com.SelteTro.Loaded8s
         /// <summary>
         /// Returns the first entry whose location matches, or the default when none does.
         /// </summary>
-        private Sprite SetSprtie(Location locationImage)
+        private Sprite FindSprite(Location locationImage)
         {
             foreach (TableSprite tableSprite in this.tables)
             {
