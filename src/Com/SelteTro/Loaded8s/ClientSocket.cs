@@ -336,10 +336,10 @@ namespace Com.SelteTro.Loaded8s
 
             if (Monitor.TryEnter(logs, 1))
             {
-                LogModel[] msg = logs.ToArray();
+                LogModel[] entries = logs.ToArray();
                 logs.Clear();
                 Monitor.Exit(logs);
-                return msg;
+                return entries;
             }
             else return null;
 
