@@ -99,7 +99,6 @@ namespace Com.SelteTro.Loaded8s.GameTable
             Card topCard = pile.top;
             if (topCard != null)
             {
-                FlippingUIElement uiElement = pile.top.flipper;
                 topCard.revealed = !topCard.revealed;
             }
         }
