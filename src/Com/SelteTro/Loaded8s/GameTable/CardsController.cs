@@ -144,9 +144,6 @@ namespace Com.SelteTro.Loaded8s.GameTable
             cardInstance.gameObject.SetActive(true);
 
             Card card = cardInstance.GetComponent<Card>();
-            Image image = card.GetComponent<Image>();
-
-            Image flipper_image = card.cover.GetComponent<Image>();
 
             //Set the card art based on the current card back.
             if (cardName == "00")
