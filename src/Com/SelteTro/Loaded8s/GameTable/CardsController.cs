@@ -55,7 +55,7 @@ namespace Com.SelteTro.Loaded8s.GameTable
                 // Relies on a child named exactly as the deck entry; a missing child throws on the
                 // next line.
                 Transform cardPrototypeTransform = this.transform.Find(randomName);
-                GameObject cardInstance = Instantiate(cardPrototypeTransform.gameObject) as GameObject;
+                GameObject cardInstance = Instantiate(cardPrototypeTransform.gameObject);
                 cardInstance.transform.SetParent(this.transform, false);
                 cardInstance.gameObject.SetActive(true);
 
@@ -93,7 +93,7 @@ namespace Com.SelteTro.Loaded8s.GameTable
             //Then create the cards from the card fronts.
             foreach (Sprite s in cardFronts)
             {
-                GameObject cardInstance = Instantiate(prototype) as GameObject;
+                GameObject cardInstance = Instantiate(prototype);
                 cardInstance.transform.SetParent(this.transform, false);
 
                 Image image = cardInstance.GetComponent<Image>();
@@ -137,7 +137,7 @@ namespace Com.SelteTro.Loaded8s.GameTable
             Card prototype = GetCard(cardName);
 
             //Create a copy of the prototype and clone its name.
-            GameObject cardInstance = Instantiate(prototype.gameObject) as GameObject;
+            GameObject cardInstance = Instantiate(prototype.gameObject);
             cardInstance.name = cardName;
 
             cardInstance.transform.SetParent(this.transform, false);
