@@ -242,12 +242,12 @@ namespace Com.SelteTro.Loaded8s.GameTable
                         {
                             continue;
                         }
-                        IPEndPoint localEndPoint = new IPEndPoint(ipAddr, port);
+                        IPEndPoint remoteEndPoint = new IPEndPoint(ipAddr, port);
 
                         // Create a TCP/IP  socket.  
                         socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                         // Connect to the remote endpoint.  
-                        socket.BeginConnect(localEndPoint, new AsyncCallback(HandleConnect), null);
+                        socket.BeginConnect(remoteEndPoint, new AsyncCallback(HandleConnect), null);
                         break;
                     }
                     catch (Exception e)
