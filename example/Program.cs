@@ -45,9 +45,11 @@ namespace Example
                     TimeSpan left = TimeSpan.FromSeconds(Engine.FrameTime) - (DateTime.UtcNow - frameStart);
                     if (left > TimeSpan.Zero) Thread.Sleep(left);
                 }
+                // The player ends the process when it quits, threads the scripts left running included,
+                // and the server stand-in with them: closing its table sockets first wakes their readers
+                // into its lock while Mono shuts down, which now and then hangs the exit.
+                Environment.Exit(0);
             }
-            // The player ends the process when it quits, threads the scripts left running included.
-            Environment.Exit(0);
             return 0;
         }
     }
