@@ -8,7 +8,3 @@
 public static class GPGSIds {
 	public const string event_logged_in = "EVENT_LOGGED_IN_ID_PLACEHOLDER";
 }
-
-public static class GPGSIdss {
-	public const string event_logged_in = "EVENT_LOGGED_IN_ID_PLACEHOLDER";
-}
